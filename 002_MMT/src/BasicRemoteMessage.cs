@@ -1,0 +1,5 @@
+[SerializeAll]
+public abstract class BasicRemoteMessage {
+
+    public abstract void Execute();
+}
