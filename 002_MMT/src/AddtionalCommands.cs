@@ -37,7 +37,7 @@ class AddtionalActionCommand : Command
 
         if (GameStateController.Get.currentCharacter.isInteractiveMode() == true)
         {
-            Command msg = NotificationSystem.MessageFactory.createMsgAdditionalAction();
+            NotificationSystem.Message msg = NotificationSystem.MessageFactory.createMsgAdditionalAction();
 
             next = new NotificationCommand(msg, next);
         }
@@ -140,7 +140,7 @@ class PreventDelayActionCommand : Command
 
         if (GameStateController.Get.currentCharacter.isInteractiveMode() == true)
         {
-            Command msg = NotificationSystem.MessageFactory.createMsgPreventedDelayAction();
+            NotificationSystem.Message msg = NotificationSystem.MessageFactory.createMsgPreventedDelayAction();
 
             next = new NotificationCommand(msg, next);
         }
@@ -289,7 +289,7 @@ class CompleteSideQuestCommand : Command
             }
             , next);
 
-        Command msg = NotificationSystem.MessageFactory.createMsgSideQuestComplet();
+        NotificationSystem.Message msg = NotificationSystem.MessageFactory.createMsgSideQuestComplet();
 
         return new NotificationCommand(msg, next);
     }
@@ -352,7 +352,7 @@ class CompleteSupportQuestCommand : Command
             , next);
 
 
-        Command msg = NotificationSystem.MessageFactory.createMsgSupportQuestComplet();
+        NotificationSystem.Message msg = NotificationSystem.MessageFactory.createMsgSupportQuestComplet();
 
         return new NotificationCommand(msg, next);
     }
@@ -476,7 +476,7 @@ class CompleteQuestCommand : Command
 
         foreach (SideQuest card in quest.sideQuests)
         {
-            if (card.state == TaskPanert.State.NOTUSED)
+            if (card.state == TaskPanert.State.IDLE)
             {
                 card.state = TaskPanert.State.FAILED;
             }
@@ -519,7 +519,7 @@ class CompleteQuestCommand : Command
 
         next = new DelegateCommand(() => { GameStateController.Get.currentCharacter.isBeforeMainQuestCompleted = true; }, next);
 
-        Command msg = NotificationSystem.MessageFactory.createMsgMainQuestComplet();
+        NotificationSystem.Message msg = NotificationSystem.MessageFactory.createMsgMainQuestComplet();
 
         return new NotificationCommand(msg, next);
     }
@@ -816,7 +816,7 @@ class BadFateActionCommand : Command
                 , new BadFateCommand(next));
             if (GameStateController.Get.currentCharacter.isInteractiveMode() == true)
             {
-                Command msg = NotificationSystem.MessageFactory.createMsgActonDrawBadFateCard();
+                NotificationSystem.Message msg = NotificationSystem.MessageFactory.createMsgActonDrawBadFateCard();
 
                 next = new NotificationCommand(msg, next);
             }

@@ -48,7 +48,7 @@ internal class BattleRollCallbackCommand : DiceRollCallbackCommand
             resultCallback.OnDone(rollResult);
         }
         // The last argument is false only for a non-auto AI.
-        this.next = new DispatchTriggersCommand(TaskDispatcher.Trigger.Event.RollResultWaitEnd, resultCallback, !(GameStateController.Get.currentCharacter.isAIMode() && !GameStateController.Get.currentCharacter.isAutoMode()));
+        this.next = new DispatchTriggersCommand(TaskDispatcher.Trigger.Event.RollResultEnd, resultCallback, !(GameStateController.Get.currentCharacter.isAIMode() && !GameStateController.Get.currentCharacter.isAutoMode()));
         this.isDone = true;
     }
 }

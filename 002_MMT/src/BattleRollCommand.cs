@@ -66,7 +66,7 @@ internal class BattleRollCommand : Command
         // character's own set.
         var mode = (!battleOnly)
             ? GameStateController.Get.currentCharacter.DiceMode
-            : DiceController.Mode.BATTLE | DiceController.Mode.SPECIAL | DiceController.Mode.UNIVERSAL;
+            : DiceController.Mode.UNIVERSAL;
         if(!characterOnly)
         {
             mode |= DiceController.Mode.UNIVERSAL;

@@ -1829,7 +1829,7 @@ public abstract class CharacterAI : MonoBehaviour
         var characterActions = character.characterActions;
 
         var isXpDeck = character.XPDeck.GetCount() > 0;
-        var isMoveActionAvailable = character.location.CountMoveDestinations(2, true) > 0;
+        var isMoveActionAvailable = character.location.CountMoveDestinations(2, true, 0) > 0;
         var isSpecialActionPossible = character.isSpecialActionPossible; //one in region action and another for unique character...
 
         if (characterActions.isActive(characterActions.actionSpecial))

@@ -842,7 +842,7 @@ public class CharacterActions
         // deck.
         return 
             (isActive(actionMove) || 
-            (isActive(actionFastMove) && current.location.CountMoveDestinations(2) > 0)) && 
+            (isActive(actionFastMove) && current.location.CountMoveDestinations(2, true, 0) > 0)) && 
             !isMoveUsed() ||
             isActive(actionInvestigation) ||
             (isActive(actionDevelopment) && current.XPDeck.GetCount() > 0) ||
@@ -861,7 +861,7 @@ public class CharacterActions
         if (isActive(actionHeal))
         {
             bool otherActive = (
-                (isActive(actionMove) || (isActive(actionFastMove) && current.location.CountMoveDestinations(2) > 0) ) && 
+                (isActive(actionMove) || (isActive(actionFastMove) && current.location.CountMoveDestinations(2, true, 0) > 0) ) && 
                 !isMoveUsed() ||
                 isActive(actionInvestigation) ||
                 (isActive(actionDevelopment) && current.XPDeck.GetCount() > 0) ||

@@ -356,7 +356,7 @@ public class DiceController : MonoBehaviour
 					// A die whose key or face cannot be converted throws. Polling resumes, and the
 					// result is sent only when every die converts.
 					DiceToSide diceConverter = DiceRollConverter.Get.dices[item.Key];
-					DiceSides side = diceConverter(item.Value);
+					GenericDiceSide side = diceConverter(item.Value);
 					ret.diceSet.Add(side);
 				}
 			}catch (System.Exception)

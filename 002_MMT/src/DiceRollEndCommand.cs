@@ -14,7 +14,7 @@ class DiceRollEndCommand : Command
 
 	static System.Action disableInventory = delegate()
 		{
-		HandController.Get.inventory.SetEnable(false);
+		HandController.Get.inventory.SetEnable(false, false);
 		HandController.Get.SetActionMode(false);
 		};
 

@@ -52,7 +52,7 @@ class DrawEnemyCommand : ModedCommand
             {
                 HUDController.Get.renderEnemyPreview(true, delegate () { CardViewController.Get.Hide(); });
                 CardViewController.Get.onHide += callback.OnDone;
-                CardViewController.Get.Show(cards, UICardBase.Action.Draw, UICardBase.Position.Any, isInteractive ? UICardBase.State.Front : UICardBase.State.Inactive); }, callback));
+                CardViewController.Get.Show(cards, UICardBase.Action.Draw, UICardBase.Position.Any, isInteractive ? UICardBase.State.PREVIEW : UICardBase.State.VIEW_AUTO); }, callback));
         }
 
         return next;

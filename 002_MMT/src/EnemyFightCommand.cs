@@ -60,7 +60,7 @@ internal class EnemyFightCommand : ModedCommand {
 					enemy,
 					UICardBase.Action.Draw,
 					UICardBase.Position.Any,
-					!isInteractive ? UICardBase.State.READ_DELAY : UICardBase.State.SELECT_SIMPLE);
+					!isInteractive ? UICardBase.State.VIEW_AUTO : UICardBase.State.SELECT_SIMPLE);
 			}
 			ActivityController.Get.SubmitCardAndBrodcast(
 				enemy.id,
@@ -70,7 +70,7 @@ internal class EnemyFightCommand : ModedCommand {
 				enemy.description.title);
 
 
-		}), callback);
+		}, callback));
 
 		return next;
 

@@ -54,7 +54,7 @@ class EventCommand : ModedCommand {
         next = callBack;
 
         CardViewController.Get.Show(eventCard, UICardBase.Action.Show,
-            UICardBase.Position.Any, isInteractive ? UICardBase.State.FullShow : UICardBase.State.Thumbnail, Card.Type.Unknown);
+            UICardBase.Position.Any, isInteractive ? UICardBase.State.SELECT_SIMPLE : UICardBase.State.VIEW_AUTO, Card.Type.Unknown);
         return next;
     }
 

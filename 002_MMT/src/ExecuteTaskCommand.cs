@@ -35,7 +35,7 @@ internal class ExecuteTaskCommand : ModedCommand {
             next = command;
             HUDController.Get.cancelDefaultDelayed();
             HUDController.Get.renderDrawCards();
-            CardViewController.Get.Show(card, HandController.Get.isInteractiveMode() && !card.isEvent() ? UICardBase.Action.Notice : UICardBase.Action.Open, UICardBase.Position.Any, isInteractive ? UICardBase.State.SELECT_PLAYABLE : UICardBase.State.PLAY);
+            CardViewController.Get.Show(card, HandController.Get.isInteractiveMode() && !card.isEvent() ? UICardBase.Action.Show : UICardBase.Action.Open, UICardBase.Position.Any, isInteractive ? UICardBase.State.SELECT_SIMPLE : UICardBase.State.VIEW_AUTO);
             
             // The card is unbound from the inventory, and the inventory is disabled while the card
             // is shown.

@@ -396,7 +396,7 @@ public class GameStateController : MonoBehaviour
     }
     
     HUDController.Get.inactivity.Reset();
-    RollDiceController.Get.Hide(release: true);
+    RollDiceController.Get.Hide(quit: true);
     HUDController.Get.Hide();
     ActivityController.Get.Reset();
 
@@ -571,7 +571,7 @@ public class GameStateController : MonoBehaviour
     foreach (var region in regions)
     {
       CommandDispatcher.Get.SubmitCommand(
-        new RegionPlaceEnemyCommand(enemyType, region.name, direction: RegionDirection.THIS, amount: 1, disablePool: false));
+        new RegionPlaceEnemyCommand(enemyType, region.name, direction: RegionDirection.THIS, amount: 1));
     }
 
     CommandDispatcher.Get.SubmitCommand(new DelegateCommand(() => { HUDController.Get.infoPanel.lockForChange = false; }));
@@ -806,7 +806,7 @@ public class GameStateController : MonoBehaviour
             HandController.Get.switchCharcter(GameStateController.Get.currentCharacter,
               () =>
               {
-                RollDiceController.Get.Hide(release: true);
+                RollDiceController.Get.Hide(quit: true);
                 DiceController.Get.SetRollDiceMode(DiceController.Mode.IDLE);
                 HandController.Get.OnCancelAction();
                 HandController.Get.HideCharacterInto();
@@ -858,7 +858,7 @@ public class GameStateController : MonoBehaviour
           return null;
         }
 
-        currentCharacter.playerMode = Character.PlayerMode.SelectNewStrategy;
+        currentCharacter.playerMode = Character.PlayerMode.AI | Character.PlayerMode.Auto;
         HUDController.Get.SelectNewStrategy();
         return new DrawCardStartCommand(GameStateController.Get.FateBadDeck, 1,
           new DelegateCommand(() =>

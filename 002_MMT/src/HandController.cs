@@ -717,7 +717,7 @@ public class HandController : MonoBehaviour
         {
             // Fast move needs at least one destination within 2 steps. Normal move only needs the
             // move not to have been used.
-            int moveDestinationsCount = character.location.CountMoveDestinations(2, true);
+            int moveDestinationsCount = character.location.CountMoveDestinations(2, true, 0);
 
 
             bool devEnabled = character.XPDeck.GetCount() > 0 ? true : false;

@@ -65,9 +65,9 @@ public class InventoryQuest : MonoBehaviour
 		isOpen = (deck == null || deck.GetCount() == 0);
 
 		if(isOpen)
-			animation.Reset("Open-1-1-Any");
+			animation.Reset("Open-1-1-Any", true);
 		else
-			animation.Reset("Close-1-1-Any");
+			animation.Reset("Close-1-1-Any", true);
 	}
 	void OnDisable()
 	{
@@ -150,7 +150,7 @@ public class InventoryQuest : MonoBehaviour
 			UICardBase.Position.Any, 
 			state);
 
-		StartCoroutine(animation.PlayWithOptions("Open-1-1-Any"));
+		StartCoroutine(animation.PlayWithOptions("Open-1-1-Any", () => {}));
 
 		hideButton.expand(false);
 		RenderHiglite(false);

@@ -34,7 +34,7 @@ internal class KillCardCommand : Command {
                 GameStateController.Get.discardedGoodFateCardsByNotDadnelion.Push(card.id);
             }
         }, new DispatchTriggersCommand(TaskDispatcher.Trigger.Event.CardKill, command));
-        if (card.isViewBinded() && card.view.GetState() != UICardBase.State.DECK && card.view.GetState() != UICardBase.State.NO_DECK) {
+        if (card.isViewBinded() && card.view.GetState() != UICardBase.State.DECK && card.view.GetState() != UICardBase.State.DISABLED) {
             CardViewController.Get.onHide += killCard.OnDone;
             // For a remote character the discard animation plays only if the card is visible.
             if (!GameStateController.Get.currentCharacter.isRemoteMode() || card.view.isVisible) {

@@ -176,7 +176,7 @@ public class Leaderboard {
 		ulong userId = 0;
 		Galaxy.Stats.GetRequestedLeaderboardEntry(index, ref rank, ref score, ref userId);
 		string username = Galaxy.Friends.GetFriendPersonaName(userId);
-		string avatarUrl = Galaxy.Friends.GetFriendAvatarUrl(userId, Galaxy.Friends.AvatarType.Large);
+		string avatarUrl = Galaxy.Friends.GetFriendAvatarUrl(userId, Galaxy.Friends.AvatarType.LARGE);
 
 		LeaderboardScore entry = new LeaderboardScore();
 		entry.rank = (int)rank;

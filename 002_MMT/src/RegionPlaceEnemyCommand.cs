@@ -299,7 +299,7 @@ class RegionPlaceEnemyCommand : ModedCommand
         // empty are offered as null.
         if (type == Card.Type.Enemy)
         {
-            var repeatSmall = GameStateController.Get.GetDeck(Card.Type.EnemySmall).GetCount() > 0 ? new RegionPlaceEnemyCommand(Card.Type.EnemySmall, baseRegionName, direction.Value, amount, isAttack, isShow, isReveal, separateRegions, isAll, isNoEnemy, next, parameters["variable_amount"] == null ? null : parameters) : null;
+            Command repeatSmall = GameStateController.Get.GetDeck(Card.Type.EnemySmall).GetCount() > 0 ? new RegionPlaceEnemyCommand(Card.Type.EnemySmall, baseRegionName, direction.Value, amount, isAttack, isShow, isReveal, separateRegions, isAll, isNoEnemy, next, parameters["variable_amount"] == null ? null : parameters) : null;
             var repeatMeduim  = GameStateController.Get.GetDeck(Card.Type.EnemyMedium).GetCount() > 0 ? new RegionPlaceEnemyCommand(Card.Type.EnemyMedium, baseRegionName, direction.Value, amount, isAttack, isShow, isReveal, separateRegions, isAll, isNoEnemy, next, parameters["variable_amount"] == null ? null : parameters) : null;
             var repeatBig     = GameStateController.Get.GetDeck(Card.Type.EnemyBig).GetCount() > 0 ? new RegionPlaceEnemyCommand(Card.Type.EnemyBig, baseRegionName, direction.Value, amount, isAttack, isShow, isReveal, separateRegions, isAll, isNoEnemy, next, parameters["variable_amount"] == null ? null : parameters) : null;
 

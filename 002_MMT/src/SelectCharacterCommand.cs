@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using NotificationSystem;
+using static NotificationSystem;
 
 /// <summary>
 /// Lets the player choose which character a follow-up applies to. first, secound and third map to

@@ -1,4 +1,4 @@
-using NotificationSystem;
+using static NotificationSystem;
 
 /// <summary>
 /// Offers up to three follow-up commands. count is the number of non-null ones.

@@ -1,4 +1,4 @@
-using NotificationSystem;
+using static NotificationSystem;
 
 /// <summary>
 /// Choice among up to three enemy tiers. Selection and AI behaviour come from SelectCommand.

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using NotificationSystem;
+using static NotificationSystem;
 
 /// <summary>
 /// Choice among dice results. The AI uses pickResult instead of the generic pick.

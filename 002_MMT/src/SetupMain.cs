@@ -127,14 +127,14 @@ public class SetupMain
                 // left, before SetState exits it. This lets a game-type state reset the board
                 // while its own subscriptions are still in place.
                 currentState.onExpand();
-                gameTransition.colapse(enableTouches: true);
+                gameTransition.colapse();
                 // The menu camera comes back on before the new state's Init runs, so the panel it
                 // activates is rendered straight away.
                 NGUITools.SetActiveSelf(menuCamera.gameObject, true);
                 SetState(onShowState);
             }
         };
-        GameStateController.Get.gameStartTransition.colapse(enableTouches: true);
+        GameStateController.Get.gameStartTransition.colapse();
     }
 
     void Hide()
@@ -152,7 +152,7 @@ public class SetupMain
                 NGUITools.SetActiveSelf(menuCamera.gameObject, false);
             }
         };
-        gameTransition.expand(enableTouches: true);
+        gameTransition.expand();
     }
 
     /// <summary>

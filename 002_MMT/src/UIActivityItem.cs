@@ -55,7 +55,7 @@ public class UIActivityItem : UnityEngine.MonoBehaviour
 
         if (!string.IsNullOrEmpty(item.cardId))
         {
-            card = StateControllerBase<GameStateController>.Get.FindCardById(item.cardId).Clone();
+            card = GameStateController.Get.FindCardById(item.cardId).Clone();
             if (card.isEnemy())
             {
                 ((Enemy)card).isRevealed = true;

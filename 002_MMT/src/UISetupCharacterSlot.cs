@@ -29,7 +29,7 @@ public class UISetupCharacterSlot : MonoBehaviour
     {
         selector.onSelect += OnSelect;
         player.GetComponent<UIAnimatedToogle>().enabled = false;
-        player.GetComponent<UIAnimatedToogle>().Reset();
+        player.GetComponent<UIAnimatedToogle>().Reset(true);
     }
 
     private void OnDisable()

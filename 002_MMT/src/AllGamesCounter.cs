@@ -1,0 +1,23 @@
+public enum AllGamesCounter
+{
+    Delayed,
+    CompletedQuest,
+    CompletedSideQuest,
+    CompletedSupportQuest,
+    FlippedWound,
+    Gold,
+    LooseGold,
+    RemovedWound,
+    RemovedSevereWound,
+    MagicLead,
+    DiplomacyLead,
+    CombatLead,
+    PlacedFoulFate,
+    ReceivedWound,
+    ReceivedSevereWound,
+    RemovedFoulFate,
+    VictoryOnline,
+    VictoryOffline,
+    VP,
+    LooseVP
+}

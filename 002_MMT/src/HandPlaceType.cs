@@ -1,0 +1,9 @@
+public enum HandPlaceType
+{
+    Wound,
+    Poison,
+    PoisonWound,
+    BadFate,
+    RemoveBadFate,
+    Heal
+}

@@ -1,0 +1,4 @@
+public enum LeadId
+{
+    LEAD_MOST_VPS
+}

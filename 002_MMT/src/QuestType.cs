@@ -1,0 +1,6 @@
+public enum QuestType
+{
+    MAGIC = 1,
+    DIPLOMACY = 2,
+    COMBAT = 3
+}

@@ -1,0 +1,16 @@
+[SerializeAll]
+public class ResourceRemoteMessage : BasicRemoteMessage {
+
+    public Resource resource;
+
+    public ResourceRemoteMessage() {
+    }
+
+    public ResourceRemoteMessage(Resource resource) {
+        this.resource = resource;
+    }
+
+    public override void Execute() {
+        resource.applay();
+    }
+}

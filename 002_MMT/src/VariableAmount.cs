@@ -1,0 +1,18 @@
+public enum VariableAmount
+{
+    ATTACK,
+    ATTACK_ABOVE,
+    ATTACK_SHORT,
+    SPECIAL,
+    SPECIAL_ABOVE,
+    SPECIAL_SHORT,
+    DEFENCE,
+    DEFENCE_ABOVE,
+    DEFENCE_SHORT,
+    DISCARD,
+    CHARGE_REMOVE_SHORT,
+    CARD,
+    QUEST,
+    SIDE_QUEST_PENALTY,
+    ENEMY
+}
