@@ -1,0 +1,51 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+// Runs the built program as a person would: console lines in, what it prints out.
+public static class GameProcess
+{
+	public static readonly string Root = FindRoot();
+
+	static string FindRoot()
+	{
+		var dir = new DirectoryInfo(AppContext.BaseDirectory);
+		while (!File.Exists(Path.Combine(dir.FullName, "Program.csproj"))) dir = dir.Parent;
+		return dir.FullName;
+	}
+
+	public static string NewDataFolder()
+	{
+		var dir = Path.Combine(Path.GetTempPath(), "program-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		return dir;
+	}
+
+	// Runs the game with these console lines; returns all it printed. Each run gets its own data folder
+	// unless one is given.
+	public static string Run(string lines, string data = null, int timeoutSeconds = 300, string seed = "1")
+	{
+		var start = new ProcessStartInfo("dotnet", Path.Combine(Root, "bin", "Debug", "net10.0", "Program.dll"))
+		{
+			RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
+			WorkingDirectory = Root,
+		};
+		start.Environment["STANDIN_PACE"] = "0";
+		start.Environment["STANDIN_DATA"] = data ?? NewDataFolder();
+		start.Environment["STANDIN_SEED"] = seed;
+		start.Environment["STANDIN_LOBBIES"] = Path.Combine(start.Environment["STANDIN_DATA"], "lobbies");
+		using var process = Process.Start(start);
+		var output = process.StandardOutput.ReadToEndAsync();
+		var errors = process.StandardError.ReadToEndAsync();
+		process.StandardInput.Write(lines.Replace("\r", ""));
+		process.StandardInput.Close();
+		if (!process.WaitForExit(timeoutSeconds * 1000))
+		{
+			process.Kill(true);
+			throw new TimeoutException("the program did not quit:\n" + Tail(output.Result));
+		}
+		return output.Result + errors.Result;
+	}
+
+	static string Tail(string s) => s.Length > 4000 ? s.Substring(s.Length - 4000) : s;
+}
