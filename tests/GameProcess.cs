@@ -25,7 +25,7 @@ public static class GameProcess
 	// unless one is given.
 	public static string Run(string lines, string data = null, int timeoutSeconds = 300, string seed = "1")
 	{
-		var start = new ProcessStartInfo("dotnet", Path.Combine(Root, "bin", "Debug", "net10.0", "Program.dll"))
+		var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Program.dll"))
 		{
 			RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
 			WorkingDirectory = Root,

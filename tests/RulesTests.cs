@@ -59,4 +59,19 @@ public class RulesTests
 		Assert.Equal(false, reported);
 		Assert.Equal(1, condition.resultShort);
 	}
+
+	[Fact]
+	public void ResourceTableGivesOnePartPerKeyInFixedOrder()
+	{
+		var set = ResourceSet.create(new System.Collections.Hashtable { { "Gold", 3 }, { "MagicLead", 1 }, { "VictoryPoints", 0 } });
+		Assert.Equal(new[] { "MagicLeadResource", "GoldResource", "VictoryPointsResource" }, set.Resources.ConvertAll(r => r.GetType().Name));
+		Assert.Equal(new[] { 1, 3, 0 }, set.Resources.ConvertAll(r => r.Amount));
+		Assert.Throws<System.InvalidCastException>(() => ResourceSet.getAmount("3"));
+	}
+
+	[Fact]
+	public void AnEmptyConditionSetHolds()
+	{
+		Assert.True(CurrentCharacterConditionSet.create(null).evaluate());
+	}
 }

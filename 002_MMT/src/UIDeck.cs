@@ -87,9 +87,10 @@ public class UIDeck : MonoBehaviour
         return GetModel().FindById(cardId);
     }
 
+    // Each with its view: a selection (SelectInventoryCardCommand) hands the views on.
     public List<Card> FindAll(Predicate<Card> match)
     {
-        return GetModel().FindAll(match);
+        return WithViews(GetModel().FindAll(match));
     }
 
     public int GetIndex(Card card)

@@ -163,8 +163,17 @@ public class UICamera : MonoBehaviour
         while ((found[0] = Find(name, ok)) == null && Time.realtimeSinceStartup < until) yield return true;
     }
 
+    // A click on a label or sprite lands on the control that holds it, as the pointer hits that control's collider.
+    static GameObject Receiver(GameObject go)
+    {
+        for (var t = go.transform; t != null; t = t.parent)
+            if (t.GetComponent<Collider>() || t.GetComponent<UIButton>() || t.GetComponent<UIEventListener>() || t.GetComponent<UIToggle>()) return t.gameObject;
+        return go;
+    }
+
     static bool Clickable(GameObject go)
     {
+        go = Receiver(go);
         var c = go.GetComponent<Collider>();
         var b = go.GetComponent<UIButton>();
         return (c == null || c.enabled) && (b == null || b.isEnabled);
@@ -204,6 +213,7 @@ public class UICamera : MonoBehaviour
         while (w.MoveNext()) yield return true;
         var go = f[0];
         if (go == null) { Console.WriteLine("nothing to click: " + name); yield break; }
+        go = Receiver(go);
         Console.WriteLine("clicked " + Path(go));
         PointAt(go);
         Press(go, true);

@@ -255,7 +255,7 @@ namespace UnityEngine
             {
                 if (c is MonoBehaviour mb)
                 {
-                    if (mb.awoken && mb.enabled && mb.gameObject.activeInHierarchy) Call(mb, "OnDisable");
+                    if (mb.awoken && mb.enabled && mb.gameObject.activeInHierarchy) mb.Enabled(false);
                     End(mb);
                 }
                 c.dead = true;

@@ -266,7 +266,7 @@ namespace UnityEngine
         public int value;
         public static implicit operator int(LayerMask m) => m.value;
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };
-        internal static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
+        internal static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Menu" };
         public static int NameToLayer(string name) => Array.IndexOf(names, name);
         public static string LayerToName(int l) => l >= 0 && l < names.Length ? names[l] : "";
     }

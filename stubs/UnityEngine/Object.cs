@@ -120,17 +120,25 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        internal override void Enabled(bool on) => Engine.Call(this, on ? "OnEnable" : "OnDisable");
+        // OnDisable follows only an OnEnable that ran (an Awake that deactivates its object skips both).
+        bool live;
+        void Live1(bool on)
+        {
+            if (live == on) return;
+            live = on;
+            Engine.Call(this, on ? "OnEnable" : "OnDisable");
+        }
+        internal override void Enabled(bool on) => Live1(on);
         internal override void Live(bool on)
         {
             if (on)
             {
                 if (!awoken) { awoken = true; Engine.Call(this, "Awake"); }
-                if (enabled && gameObject.activeInHierarchy && !dead) Engine.Call(this, "OnEnable");
+                if (enabled && gameObject.activeInHierarchy && !dead) Live1(true);
             }
             else
             {
-                if (awoken && enabled) Engine.Call(this, "OnDisable");
+                if (awoken && enabled) Live1(false);
                 StopAllCoroutines();
             }
         }

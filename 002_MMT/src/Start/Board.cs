@@ -89,7 +89,7 @@ static partial class Scene
         p.walkSpline = Add<SuperSplines.Spline>(p.gameObject);
         foreach (var end in new[] { a, b })
         {
-            var node = Obj(end.name, p.gameObject).transform;
+            var node = Obj("Node", p.gameObject).transform;
             node.position = end.transform.position;
             p.walkSpline.splineNodes.Add(node);
         }

@@ -47,7 +47,7 @@ static partial class Scene
         game.gameStartTransition.deactivateOnColapse = game.orderRollTransition.deactivateOnColapse = false;
     }
 
-    // A card view: front with background, reverse, and the Draw/Open/Close/Show/Hide/Discard clips per deck size and position.
+    // A card view: its own collider (clicks) and a Touch collider, front with background, reverse, and the Draw/Open/Close/Show/Hide/Discard clips per deck size and position.
     static GameObject CardView(string name, Type type)
     {
         var go = Prefab(name);
@@ -56,6 +56,8 @@ static partial class Scene
         Add<UIDragScrollView>(go);
         Add<UIPanel>(go);
         Add<BoxCollider>(go);
+        var touch = Add<BoxCollider>(go, "Touch");
+        Add<UIDragScrollView>(touch.gameObject);
         card.Background = Add<UISprite>(Obj("Front", go), "Background");
         card.Reverse = Add<UISprite>(go, "Reverse");
         foreach (var a in Enum.GetNames(typeof(UICardBase.Action)))

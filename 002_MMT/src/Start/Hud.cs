@@ -23,10 +23,13 @@ static partial class Scene
         Add<UIFixedTooltip>(go, "Tooltip");
 
         var note = hud.notificationSystem = Add<NotificationSystem>(go, "Notification");
-        note.view = Add<SpringPosition>(note.gameObject, "View");
+        note.panel = Add<UITweenable>(note.gameObject, "Panel", false);
+        note.view = Add<SpringPosition>(note.panel.gameObject, "View");
         Clips(note.view.gameObject, "ShowMessage", "HideMessage");
         note.title = Text(note.view.gameObject, "Title", "");
         note.content = Text(note.view.gameObject, "Content", "");
+        note.turnMessage = Add<UITurnMessage>(note.view.gameObject, "TurnMessage");
+        note.die = Add<UIDie>(note.view.gameObject, "Die");
         var act = note.action = Add<NotificationActionPanel>(note.view.gameObject, "Action");
         act.submitPanel = Add<NotificationActionSubmit>(act.gameObject, "Submit");
         act.confirmationPanel = Add<NotificationActionConfirmation>(act.gameObject, "Confirmation");

@@ -8,9 +8,11 @@ static partial class Scene
 
     static void Menus()
     {
+        Add<DynamicLocalization>(Root("Localization")).languages = new[] { Resources.Load<TextAsset>("English"), Resources.Load<TextAsset>("Polish") };
         var go = Root("Menu", "Setup");
         setup = Add<SetupMain>(go);
         singles[typeof(SetupMain)] = setup;
+        setup.resetShowIntro = false;
         ui = Root("Game Root");
         Add<UIRoot>(ui);
         Add<UICamera>(ui, "UI Camera");
@@ -39,6 +41,7 @@ static partial class Scene
         Button(intro.gameObject, "Play", intro, "OnIntroduction", "IntroPlay");
         Button(intro.gameObject, "Skip", intro, "OnMenu", "IntroSkip");
         intro.video = Add<SetupVideo>(intro.gameObject, "Video", false);
+        intro.video.video = intro.video.gameObject;
 
         var off = setup.offlinePanel = Add<SetupOffline>(go, "Offline", false);
         off.startButton = Add<UIButtonDisabler>(Button(off.gameObject, "Start", key: "SetupStart"));
@@ -63,6 +66,15 @@ static partial class Scene
         e.yarpen = Place(end, "Yarpen");
         e.dandelion = Place(end, "Dandelion");
         for (int i = 1; i <= 4; i++) e.placeTransforms.Add(Obj("Place" + i, end).transform);
+
+        var resume = Prefab("GameResume");
+        var r = Add<SetupGameResume>(resume);
+        setup.gameResumePanelPrefab = resume;
+        foreach (var b in new[] { "Resume", "NewGame", "Menu" }) Button(resume, b, r, "On" + b, "GameResume" + b);
+        r.geralt = Place(resume, "Geralt");
+        r.triss = Place(resume, "Triss");
+        r.yarpen = Place(resume, "Yarpen");
+        r.dandelion = Place(resume, "Dandelion");
     }
 
     // One hero's Human / AI / Off choice.

@@ -1,6 +1,7 @@
 // The start's scene: small helpers that make the objects, components and inspector fields in code.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -18,6 +19,7 @@ static partial class Scene
         (typeof(UIEventListener), new[] { typeof(UIButton) }),
         (typeof(UIToggle), new[] { typeof(UIButton) }),
         (typeof(UIBasicButton), new[] { typeof(UITweenable), typeof(BoxCollider) }),
+        (typeof(UIAction), new[] { typeof(BoxCollider) }),
         (typeof(UIChat), new[] { typeof(UIAnimatedToogle) }),
         (typeof(UIActivityPanel), new[] { typeof(UIAnimatedToogle) }),
         (typeof(DeactivableParticleSystem), new[] { typeof(ParticleSystem) }),
@@ -49,14 +51,21 @@ static partial class Scene
     public static void Build()
     {
         Menus();
+        Screens();
+        Online();
+        Achievements();
         Game();
         Hud();
         Board();
         Dice();
         foreach (var go in prefabs.ToArray()) FillTree(go);
         foreach (var go in roots.ToArray()) FillTree(go);
-        // The menu (tagged Setup) wakes first, for the game state to find it; then the game state, which the
-        // other controllers reach from their Awake and OnEnable.
+        // Each hero owns its inventories and its development deck.
+        foreach (var h in game.GetComponent<PlayerTurnSwitcher>().characters)
+            foreach (var d in h.GetComponentsInChildren<UIDeck>(true).Append(h.XPDeck)) d.owner = h;
+        // The localization wakes first, then the menu (tagged Setup), for the game state to find it; then the
+        // game state, which the other controllers reach from their Awake and OnEnable.
+        roots[0].SetActive(true);
         setup.gameObject.SetActive(true);
         game.transform.root.gameObject.SetActive(true);
         foreach (var go in roots) go.SetActive(true);
@@ -72,11 +81,10 @@ static partial class Scene
     }
 
     // A prefab: an inactive tree that Instantiate and NGUITools.AddChild clone.
-    public static GameObject Prefab(string name, string path = null)
+    public static GameObject Prefab(string name)
     {
         var go = Engine.MakePrefab(new GameObject(name));
         prefabs.Add(go);
-        if (path != null) Resources.Register(path, go);
         return go;
     }
 
@@ -190,7 +198,7 @@ static partial class Scene
         if (depth > 6) return null;
         if (t == typeof(GameObject)) return !f.Name.EndsWith("refab") ? Obj(f.Name, owner) : f.Name.StartsWith("fx") ? fxPrefab : null;
         if (!typeof(Component).IsAssignableFrom(t) || Array.Exists(keep, k => k.IsAssignableFrom(t)) || (t.IsAbstract && !concrete.TryGetValue(t, out t))) return null;
-        bool hidden = typeof(UITweenable).IsAssignableFrom(t) || typeof(UIAnimatedToogle).IsAssignableFrom(t) || Array.IndexOf(panels, t) >= 0;
+        bool hidden = !f.Name.StartsWith("fx") && (typeof(UITweenable).IsAssignableFrom(t) || typeof(UIAnimatedToogle).IsAssignableFrom(t) || Array.IndexOf(panels, t) >= 0);
         var go = Obj(f.Name, owner, null, !hidden);
         var c = Add(go, t);
         foreach (var k in go.GetComponents<MonoBehaviour>()) Fill(k, depth + 1);
