@@ -5,15 +5,6 @@ using System.IO;
 // Runs the built program as a person would: console lines in, what it prints out.
 public static class GameProcess
 {
-	public static readonly string Root = FindRoot();
-
-	static string FindRoot()
-	{
-		var dir = new DirectoryInfo(AppContext.BaseDirectory);
-		while (!File.Exists(Path.Combine(dir.FullName, "Program.csproj"))) dir = dir.Parent;
-		return dir.FullName;
-	}
-
 	public static string NewDataFolder()
 	{
 		var dir = Path.Combine(Path.GetTempPath(), "program-test-" + Guid.NewGuid().ToString("N"));
@@ -28,7 +19,7 @@ public static class GameProcess
 		var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Program.dll"))
 		{
 			RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
-			WorkingDirectory = Root,
+			WorkingDirectory = AppContext.BaseDirectory,
 		};
 		start.Environment["STANDIN_PACE"] = "0";
 		start.Environment["STANDIN_DATA"] = data ?? NewDataFolder();

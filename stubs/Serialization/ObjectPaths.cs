@@ -1,5 +1,6 @@
 // Part of the Unity Serializer stand-in: engine objects are saved by their scene path ("/Root/Child") and found again by it.
 using System;
+using System.Linq;
 using UnityEngine;
 
 namespace Serialization
@@ -15,10 +16,13 @@ namespace Serialization
             return p;
         }
 
-        // Active scene objects only; assets saved by name come back as null.
+        // Scene objects, active or not (a save may name one its load activates later); assets saved by name come back as null.
         public static UnityEngine.Object Find(string path, Type type)
         {
-            var go = path.StartsWith("/") ? GameObject.Find(path) : null;
+            if (!path.StartsWith("/")) return null;
+            var names = path.Substring(1).Split('/', 2);
+            var go = UnityEngine.Engine.roots.Select(r => r.name != names[0] ? null : names.Length > 1 ? r.transform.Find(names[1]) : r.transform)
+                .FirstOrDefault(t => t != null)?.gameObject;
             if (go == null) return null;
             return type == typeof(GameObject) ? go : go.GetComponent(type);
         }

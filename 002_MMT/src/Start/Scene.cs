@@ -58,6 +58,7 @@ static partial class Scene
         Hud();
         Board();
         Dice();
+        Play();
         foreach (var go in prefabs.ToArray()) FillTree(go);
         foreach (var go in roots.ToArray()) FillTree(go);
         // Each hero owns its inventories and its development deck.
@@ -116,9 +117,10 @@ static partial class Scene
         return c;
     }
 
-    // A scene singleton: fields of its type anywhere get this one.
+    // A scene singleton: fields of its type anywhere get this one (a part that fills it first makes it).
     public static T Single<T>(GameObject parent, string name) where T : Component
     {
+        if (singles.TryGetValue(typeof(T), out var s)) return (T)s;
         var c = Add<T>(parent, name);
         singles[typeof(T)] = c;
         return c;

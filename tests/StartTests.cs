@@ -1,0 +1,40 @@
+using Xunit;
+
+// The start, the offline setup and a whole game of computer heroes, through the program as it runs.
+public class StartTests
+{
+	const string FourComputers = "click Skip\nclick Offline\nclick Geralt/AI\nclick Triss/AI\nclick Yarpen/AI\nclick Dandelion/AI\n";
+
+	[Fact]
+	public void IntroOnTheFirstStartThenTheMenuAndQuit()
+	{
+		var data = GameProcess.NewDataFolder();
+		var first = GameProcess.Run("look\nwait 8\nlook\nclick Skip\nwait 2\nlook\nclick Quit\n", data);
+		Assert.Contains("Menu/Splash/Logo [sprite Splash-Logo]", first);
+		Assert.Contains("Watch the introduction", first);
+		Assert.Contains("Menu/MainMenu/Default/Offline/MenuOffline: Local game", first);
+		Assert.Contains("clicked Menu/MainMenu/Default/Quit", first);
+		var second = GameProcess.Run("wait 8\nlook\nclick Quit\n", data);
+		Assert.DoesNotContain("Watch the introduction", second);
+		Assert.Contains("Local game", second);
+	}
+
+	[Fact]
+	public void StartIsRefusedWhenNoHeroPlays()
+	{
+		var output = GameProcess.Run("click Skip\nclick Offline\nclick Geralt/Off\nclick Triss/Off\nclick Yarpen/Off\nclick Dandelion/Off\nwait 1\nclick Start\nwait 2\nclick Back\nclick Quit\n");
+		Assert.Contains("All players disabled", output);
+		Assert.DoesNotContain("GAME STATE INIT", output);
+	}
+
+	[Fact]
+	public void ComputerHeroesPlayAGameToItsEnd()
+	{
+		var output = GameProcess.Run(FourComputers + "click Goal1\nclick Start\nwait 600\nlook\nclick GameEnd(Clone)/Menu\nclick Quit\n");
+		Assert.Contains("OnGameOver", output);
+		Assert.Contains("GameEnd(Clone)/questGoalLabel: Quest goal: 1", output);
+		// The winner has completed the quest goal.
+		Assert.Matches(@"GameEnd\(Clone\)/\w+/completedQuestsLabels: Quests completed: 1", output);
+		Assert.Contains("clicked Menu/GameEnd(Clone)/Menu", output);
+	}
+}
