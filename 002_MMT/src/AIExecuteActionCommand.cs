@@ -11,6 +11,7 @@ internal class AIExecuteActionCommand : Command
 
     public AIExecuteActionCommand(UIAction actionSwitch, Command next = null)
     {
+        this.next = next;
         this.actionSwitch = actionSwitch;
     }
 

@@ -187,6 +187,7 @@ class DrawCardCallbackCommand : CallbackCommand {
       }
     } else
       next = DiscardRemainigCards(next);
+    if (MonitorTrapCard && isTrapDrawn) HandController.Get.isTrapDrawn = true;
     isDone = true;
   }
 }

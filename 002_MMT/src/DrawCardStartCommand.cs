@@ -133,10 +133,10 @@ internal class DrawCardStartCommand : ModedCommand
 		if (variableAmount != null && amount > 0) {			
 			if(deck == GameStateController.Get.FateBadDeck) {
 				CommandDispatcher.Get.InsertCommand(new NotificationCommand(
-					NotificationSystem.MessageFactory.createMsgDrawBadFateCard(), next, null, null));
+					NotificationSystem.MessageFactory.createMsgDrawBadFateCard()));
 			}  else if(deck == GameStateController.Get.FateGoodDeck) {
 				CommandDispatcher.Get.InsertCommand(new NotificationCommand(
-					NotificationSystem.MessageFactory.createMsgDrawGoodFateCard(), next, null, null));
+					NotificationSystem.MessageFactory.createMsgDrawGoodFateCard()));
 			}
 		}
 
@@ -194,7 +194,6 @@ internal class DrawCardStartCommand : ModedCommand
 		UIDeck deck = null;
 		Command draw = null;
 
-		bool isQuest = false;
 		bool isDiscardAllRemaingSetback = true;
 		bool isResolveAllRemaingSetback = false;
 		bool isResolveOneRemaingSetback = false;
@@ -246,10 +245,9 @@ internal class DrawCardStartCommand : ModedCommand
 		} 
 
 		deck_type = (string)paramaters["deck"];
-		// Investigation draws build no deck command here; they are only built in the interactive
-		// branch below.
+		// Investigation draws go through the investigation command, which has its own passive path.
 		if(string.Compare(deck_type, "Investigation") == 0) {
-			isQuest = true;
+			draw = new InvestigationCommand(success, amount, true, isDiscardAllRemaingSetback, isResolveAllRemaingSetback, isResolveOneRemaingSetback, isDrawDiscarded, resolveAll);
 		} else {
 
 
@@ -291,8 +289,6 @@ internal class DrawCardStartCommand : ModedCommand
 				draw = new NotificationCommand(
 					NotificationSystem.MessageFactory.createMsgDrawGoodFateCard(), 
 					draw, null, null);
-			} else if (isQuest) {
-				draw = new InvestigationCommand(success, amount, true, isDiscardAllRemaingSetback, isResolveAllRemaingSetback, isResolveOneRemaingSetback, isDrawDiscarded, resolveAll);
 			}
 		}
 		

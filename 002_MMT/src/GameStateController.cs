@@ -1118,8 +1118,7 @@ public class GameStateController : MonoBehaviour
           ActivityController.Get.Submit("Activity-" + currentCharacter.name,
             string.Format(DynamicLocalization.instance.Get("ActivityPlayerLeft"), currentCharacter.remoteName,
               GameStateController.Get.turnCounter));
-        }),
-        new EndTurnCommand()));
+        }, new EndTurnCommand())));
     }
     
     // After game over the roster is left unchanged, so results still list everyone.

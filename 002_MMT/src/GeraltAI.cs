@@ -84,14 +84,13 @@ public class GeraltAI : CharacterAI
         List<Command> commands = new List<Command>();
         // The flag is copied once so that the three goal lambdas all read the same value.
         bool isRush = isRushMode;
-        // Without parentheses, && binds tighter than ||. A QUEST-priority goal therefore matches
-        // even in rush mode, and even when its type is not combat.
-        if (combat != null && goalDispatcher.isGoalMatching((goal) => (!goal.matchResources && goal.isCombat && !isRush ||
-            goal.priority == Goal.Priority.QUEST))) return combat;
-        if (magic != null && goalDispatcher.isGoalMatching((goal) => (!goal.matchResources && goal.isMagic && !isRush ||
-            goal.priority == Goal.Priority.QUEST))) commands.Add(magic);
-        if (diplomacy != null && goalDispatcher.isGoalMatching((goal) => (!goal.matchResources && goal.isDiplomacy && !isRush ||
-            goal.priority == Goal.Priority.QUEST))) commands.Add(diplomacy);
+        // In rush mode only QUEST-priority goals count, and the goal type must always match.
+        if (combat != null && goalDispatcher.isGoalMatching((goal) => (!goal.matchResources && goal.isCombat && (!isRush ||
+            goal.priority == Goal.Priority.QUEST)))) return combat;
+        if (magic != null && goalDispatcher.isGoalMatching((goal) => (!goal.matchResources && goal.isMagic && (!isRush ||
+            goal.priority == Goal.Priority.QUEST)))) commands.Add(magic);
+        if (diplomacy != null && goalDispatcher.isGoalMatching((goal) => (!goal.matchResources && goal.isDiplomacy && (!isRush ||
+            goal.priority == Goal.Priority.QUEST)))) commands.Add(diplomacy);
         // When no goal matches, combat is still the default before the base choice is tried.
         if (commands.Count == 0 && combat != null) return combat;
         if (commands.Count == 0) return base.pickInvestigationDeck(magic, diplomacy, combat);
@@ -216,7 +215,7 @@ public class GeraltAI : CharacterAI
         if ((card.id == "XPGC_9" && InvenotoryCards.countXP(Card.Type.Sign, character) < 2) ||
             (oilFlask.aiMeta.sword < 4 && oilFlask.aiMeta.shield < 3)) return false;
         if (card.id == "XPGC_8" || card.id == "XPGC_10" || card.id == "XPGC_13")
-            if (card.isType(Card.Type.EnemySmall)) return false;
+            if (oilFlask.isType(Card.Type.EnemySmall)) return false;
         if (card.aiMeta.ignoreBeforeRoll && !oilFlask.aiMeta.beforeRoll) return false;
         if (card.id == "XPGC_11" && oilFlask.aiMeta.special < 1) return false;
         if (card.id == "XPGC_12" && oilFlask.aiMeta.regularWound <= 2 && oilFlask.aiMeta.severeWound <= 1) return false;

@@ -848,7 +848,7 @@ public class HUDController : MonoBehaviour
 
         public override void renderPlaceEnemy(Region.PlaceMode mode)
         {
-            hudController.infoPanel.ShowActionMessage(mode == Region.PlaceMode.FATE ? "MsgPlaceEnemy" : "MsgRemoveEnemy");
+            hudController.infoPanel.ShowActionMessage(mode == Region.PlaceMode.ENEMY ? "MsgPlaceEnemy" : "MsgRemoveEnemy");
         }
 
         public override void renderFightEnemy()

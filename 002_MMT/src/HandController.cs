@@ -256,9 +256,8 @@ public class HandController : MonoBehaviour
 											GameStateController.Get.turnCounter
 										)
 									);
-                                }
-                                ),
-                            new EndTurnCommand()));
+                                },
+                                new EndTurnCommand())));
                 }
                 else
                 {
@@ -275,13 +274,12 @@ public class HandController : MonoBehaviour
 										)
 									);
 									BoardCameraController.Get.FlyToCurrentCharacter();
-                                }
-                            ),
+                                },
                             new DispatchTriggersCommand(
                                 TaskDispatcher.Trigger.Event.TurnStart,
                                 null,
                                 true
-                            )));
+                            ))));
                     // Quests are checked when the turn-start commands are queued, before those
                     // commands run.
                     inventory.verifyQuest();
@@ -1280,12 +1278,12 @@ public class HandController : MonoBehaviour
         int decreaseAmount = 1;
         int remainingCount = placeCount - decreaseAmount;
 
+        RemoteController.Get.BroadcastMessage(new HealedExecuteRemoteMessage(action.actionTag, allowFlip));
         if (currentCharacterActions.additionalWoundSlotsAvailable)
         {
             int additionalRegularWoundSlotsAvailable = currentCharacterActions.getAdditionalRegularWoundSlotNumber();
             int additionalSevereWoundsSlotsAvailable = currentCharacterActions.getAdditionalSevereWoundSlotNumber();
 
-            RemoteController.Get.BroadcastMessage(new HealedExecuteRemoteMessage(action.actionTag, allowFlip));
             // Extra slots are swept only when exactly 1 or 2 heals remain. Example: placeCount 3,
             // one heal used, so remainingCount is 2 and both additional slots may be healed.
             if (remainingCount == 1 || remainingCount == 2)

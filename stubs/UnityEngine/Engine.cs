@@ -104,10 +104,16 @@ namespace UnityEngine
             }
         }
 
+        static readonly Dictionary<string, Dictionary<Type, bool>> has = new Dictionary<string, Dictionary<Type, bool>>();
         static void Each(string m)
         {
+            if (!has.TryGetValue(m, out var h)) has[m] = h = new Dictionary<Type, bool>();
             foreach (var mb in behaviours.ToArray())
-                if (mb.started && !mb.dead && mb.enabled && mb.gameObject.activeInHierarchy) Call(mb, m);
+            {
+                var t = mb.GetType();
+                if (!h.TryGetValue(t, out bool any)) h[t] = any = Methods(t, m).Length > 0;
+                if (any && mb.started && !mb.dead && mb.enabled && mb.gameObject.activeInHierarchy) Call(mb, m);
+            }
         }
 
         internal static IEnumerable<GameObject> All()

@@ -34,6 +34,8 @@ static partial class Scene
         Add<ParticleSystem>(particlePrefab);
 
         game = Single<GameStateController>(Root("GameState"), "GameStateController");
+        // Card views are destroyed when discarded: nothing takes them back out of a pool.
+        game.enablePool = false;
         Add<PlayerTurnSwitcher>(game.gameObject);
         var decks = Obj("Decks", game.gameObject);
         foreach (var f in typeof(GameStateController).GetFields())

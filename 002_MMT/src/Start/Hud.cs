@@ -82,7 +82,8 @@ static partial class Scene
         a.actionTag = tag;
         a.actionLabel = Label(a.gameObject, "ActionButton" + tag);
         a.actionLabel.GetComponent<UIDynamicLocalize>().key = "ActionButton" + tag;
-        a.button = Add<UIActionButton>(a.gameObject, "Button");
+        // The button sits on the action itself: a click runs it, or places a wound or bad fate there in place mode.
+        a.button = Add<UIActionButton>(a.gameObject);
         return a;
     }
 

@@ -70,6 +70,9 @@ static partial class Scene
         var resume = Prefab("GameResume");
         var r = Add<SetupGameResume>(resume);
         setup.gameResumePanelPrefab = resume;
+        r.autoSavedOnLabel = Text(resume, "SavedOn", "");
+        r.questGoalLabel = Text(resume, "QuestGoal", "");
+        r.actualTurnLabel = Text(resume, "Turn", "");
         foreach (var b in new[] { "Resume", "NewGame", "Menu" }) Button(resume, b, r, "On" + b, "GameResume" + b);
         r.geralt = Place(resume, "Geralt");
         r.triss = Place(resume, "Triss");
