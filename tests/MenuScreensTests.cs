@@ -72,7 +72,7 @@ public class MenuScreensTests
 	public void CardGalleryShowsTheChosenDeck()
 	{
 		var output = GameProcess.Run(Menu + "click CardGallery\nwait 1\nlook\nset Deck XPGeralt\nwait 2\nset Deck XPGeralt\nwait 2\nlook\nkey Escape\nclick Quit\n");
-		Assert.Contains("Items/Card(Clone)/Title: Troll", output);
+		Assert.Contains("Items/EBC_1/Title: Troll", output);
 		var look = LastLook(output);
 		Assert.Contains("Deck/Value: Geralt's development", look);
 		Assert.DoesNotContain("Troll", look);

@@ -608,7 +608,7 @@ public class HandController : MonoBehaviour
         {
             // Use flags are cleared only on a full reset, which is a real turn start.
             currentCharacterActions.resetUseFlag();
-            ActivityController.Get.Reset();
+            ActivityController.Get.Reset(true);
         }
 
         panel.expand();

@@ -339,7 +339,6 @@ public class Location : MonoBehaviour {
 	}
 
 	public void Select(Character character, bool force = false, bool isRemoteAction = false) {
-System.Console.WriteLine("DBG Select "+name+" "+state+" char at "+character.location?.name);
 		// While the current character is remote-controlled in a remote game, local clicks and
 		// calls do nothing.
 		if (RemoteController.Get != null && GameStateController.Get.remoteGame && GameStateController.Get.currentCharacter != null && GameStateController.Get.currentCharacter.isRemoteMode()) {

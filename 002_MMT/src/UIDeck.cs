@@ -84,7 +84,12 @@ public class UIDeck : MonoBehaviour
 
     public Card FindById(string cardId)
     {
-        return GetModel().FindById(cardId);
+        Card card = GetModel().FindById(cardId);
+        if (card != null)
+        {
+            InstantiateCard(card);
+        }
+        return card;
     }
 
     // Each with its view: a selection (SelectInventoryCardCommand) hands the views on.

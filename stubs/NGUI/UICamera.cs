@@ -331,7 +331,7 @@ public class UICamera : MonoBehaviour
         currentTouch = null;
     }
 
-    // Every visible label's text and every visible sprite's name, in hierarchy order.
+    // Every visible label's text, sprite's name (and fill, when partly filled) and named texture, in hierarchy order.
     static void Look()
     {
         var sb = new StringBuilder("--- look ---\n");
@@ -342,7 +342,8 @@ public class UICamera : MonoBehaviour
             {
                 if (!wd || !wd.visible) continue;
                 if (wd is UILabel l && l.text.Length > 0) sb.Append(Path(go)).Append(": ").Append(NGUIText.StripSymbols(l.text).Replace("\r", "").Replace("\n", "\\n")).Append('\n');
-                else if (wd is UISprite s && !string.IsNullOrEmpty(s.spriteName)) sb.Append(Path(go)).Append(" [sprite ").Append(s.spriteName).Append("]\n");
+                else if (wd is UISprite s && !string.IsNullOrEmpty(s.spriteName)) sb.Append(Path(go)).Append(" [sprite ").Append(s.spriteName).Append(s.fillAmount < 1 ? $" {Mathf.RoundToInt(s.fillAmount * 100)}%]\n" : "]\n");
+                else if (wd is UITexture t && t.mainTexture != null && !string.IsNullOrEmpty(t.mainTexture.name)) sb.Append(Path(go)).Append(" [texture ").Append(t.mainTexture.name).Append("]\n");
             }
         }
         Console.Write(sb.Append("--- end ---\n").ToString());

@@ -40,6 +40,35 @@ static partial class Scene
         act.resultPanel = Add<NotificationActionResult>(act.gameObject, "Result");
         act.dicePanel = Add<NotificationActionDice>(act.gameObject, "Dice");
         act.drawPanel = Add<NotificationActionDraw>(act.gameObject, "Draw");
+        // The dialogs' buttons: a click answers (submit, cancel or other, as each panel binds them).
+        var submit = (NotificationActionSubmit)act.submitPanel;
+        submit.submitLabel = Text((submit.submitButton = Choice(submit.gameObject, "Submit")).gameObject, "Label", "");
+        var confirm = (NotificationActionConfirmation)act.confirmationPanel;
+        confirm.confirmLabel = Text((confirm.confirmButton = Choice(confirm.gameObject, "Confirm")).gameObject, "Label", "");
+        confirm.cancelLabel = Text((confirm.cancelButton = Choice(confirm.gameObject, "Cancel")).gameObject, "Label", "");
+        foreach (var (panel, key) in new[] { (act.leadsPanel, "Lead"), (act.investigationPanel, "Trail") })
+        {
+            var leads = (NotificationActionLeadType)panel;
+            leads.magicButton = Choice(leads.gameObject, "Magic", key + "Magic");
+            leads.diplomacyButton = Choice(leads.gameObject, "Diplomacy", key + "Diplomacy");
+            leads.combatButton = Choice(leads.gameObject, "Combat", key + "Combat");
+        }
+        var enemy = (NotificationActionSelect)act.enemyPanel;
+        enemy.button1 = Choice(enemy.gameObject, "Small", "Small");
+        enemy.button2 = Choice(enemy.gameObject, "Medium", "Medium");
+        enemy.button3 = Choice(enemy.gameObject, "Big", "Big");
+        // Characters and results show their choice as the button's sprite.
+        foreach (var custom in new[] { (NotificationActionSelectCustom)act.charactersPanel, (NotificationActionSelectCustom)act.resultPanel })
+        {
+            custom.button1 = Choice(custom.gameObject, "Choice1", sprite: true);
+            custom.button2 = Choice(custom.gameObject, "Choice2", sprite: true);
+            custom.button3 = Choice(custom.gameObject, "Choice3", sprite: true);
+        }
+        var dice = (NotificationActionDice)act.dicePanel;
+        dice.die_1 = Choice(dice.gameObject, "Die1", sprite: true);
+        dice.die_2 = Choice(dice.gameObject, "Die2", sprite: true);
+        dice.die_3 = Choice(dice.gameObject, "Die3", sprite: true);
+        for (int i = 1; i <= 3; i++) dice.transform.Find("Die" + i).GetComponent<UISprite>().spriteName = "Die-Geralt-" + i;
 
         var hand = Single<HandController>(ui, "Hand");
         Add<UITweenable>(hand.gameObject);
@@ -72,7 +101,9 @@ static partial class Scene
 
         var map = Single<MapSelectionInfoController>(ui, "MapSelectionInfo");
         map.moveInfoPrefab = Prefab("MoveInfo");
-        Add<UIMapSelectionInfo>(map.moveInfoPrefab);
+        var info = Add<UIMapSelectionInfo>(map.moveInfoPrefab);
+        info.confirm = Add<UIEventListener>(Button(info.gameObject, "Confirm", key: "CONFIRM"));
+        info.cancel = Add<UIEventListener>(Button(info.gameObject, "Cancel", key: "ActionButtonCancel"));
     }
 
     // One action button of the hand; its label key is ActionButton<Tag>.
@@ -80,11 +111,55 @@ static partial class Scene
     {
         var a = Add<UIAction>(parent, tag.ToString());
         a.actionTag = tag;
-        a.actionLabel = Label(a.gameObject, "ActionButton" + tag);
-        a.actionLabel.GetComponent<UIDynamicLocalize>().key = "ActionButton" + tag;
+        // The special action's label is the hero's (HandController sets it), so it has no key of its own.
+        a.actionLabel = tag == UIAction.ActionTag.Special ? Text(a.gameObject, "ActionButtonSpecial", "") : Label(a.gameObject, "ActionButton" + tag);
+        if (tag != UIAction.ActionTag.Special) a.actionLabel.GetComponent<UIDynamicLocalize>().key = "ActionButton" + tag;
         // The button sits on the action itself: a click runs it, or places a wound or bad fate there in place mode.
-        a.button = Add<UIActionButton>(a.gameObject);
+        var b = a.button = Add<UIActionButton>(a.gameObject);
+        b.label = a.actionLabel;
+        // What look shows of the action's state: its icon (idle, disabled, in use), a used mark, wound, poison and bad fate covers.
+        string icon = "Action-Icon-" + tag;
+        b.idleState = State(a.gameObject, "iconIdle", icon, out a.iconIdle);
+        b.disabledState = State(a.gameObject, "iconDisabled", icon + "-Disabled", out a.iconDisabled);
+        b.inUseState = State(a.gameObject, "iconInUse", icon + "-InUse", out a.iconInUse);
+        b.cancelState = Add<UIButtonState>(a.gameObject, "cancel");
+        b.cancelState.icon = b.inUseState.icon;
+        b.usedState = State(a.gameObject, "used", "Action-Used", out _);
+        a.wound = Cover(a.gameObject, "wound", "Wound");
+        a.poison = Cover(a.gameObject, "poison", "Poison");
+        a.badFate = Cover(a.gameObject, "badFate", "BadFate");
+        // Placing a wound or bad fate: a click on the action selects it, then Confirm or Cancel.
+        var place = a.placeSelectedState = Add<UIPlaceState>(a.gameObject, "place");
+        place.confirm = Add<UIEventListener>(Button(place.gameObject, "Confirm", key: "CONFIRM"));
+        place.cancel = Add<UIEventListener>(Button(place.gameObject, "Cancel", key: "ActionButtonCancel"));
         return a;
+    }
+
+    // A dialog button, labelled by key, or showing a sprite the dialog sets.
+    static UIEventListener Choice(GameObject parent, string name, string key = null, bool sprite = false)
+    {
+        var b = key != null ? Button(parent, name, key: key) : Add<UIButton>(parent, name).gameObject;
+        if (sprite) Add<UISprite>(b);
+        return Add<UIEventListener>(b);
+    }
+
+    // A hidden sprite that a state shows while it is entered.
+    static UIButtonState State(GameObject parent, string name, string sprite, out UISprite s)
+    {
+        s = Sprite(parent, name, sprite);
+        s.gameObject.SetActive(false);
+        var state = Add<UIButtonState>(s.gameObject);
+        state.icon = Add<UITweenable>(s.gameObject);
+        return state;
+    }
+
+    static UICoverState Cover(GameObject parent, string name, string sprite)
+    {
+        var s = Sprite(parent, name, sprite);
+        s.gameObject.SetActive(false);
+        var c = Add<UICoverState>(s.gameObject);
+        c.cover = Add<UITweenable>(s.gameObject);
+        return c;
     }
 
     static InventoryPile Pile(GameObject parent, string name, Card.Type type)

@@ -89,8 +89,10 @@ static partial class Scene
     // The filters of a public or private game: players, quest goal and time limit, each stepped with Prev and Next.
     static UIAnimatedToogle Filters(GameObject parent, string name, out UIVariantList players, out UIVariantList goal, out UIVariantList limit)
     {
-        var t = Add<UIAnimatedToogle>(parent, name, false);
-        Add<UIWidget>(t.gameObject);
+        // It stays active and fades in when opened (MenuOnline tweens its alpha).
+        var t = Add<UIAnimatedToogle>(parent, name);
+        t.deactivateOnColapse = false;
+        Add<UIWidget>(t.gameObject).alpha = 0;
         players = Variant(t.gameObject, "Players", "OnlinePlayers");
         goal = Variant(t.gameObject, "QuestGoal", "OnlineQuestGoal");
         limit = Variant(t.gameObject, "TimeLimit", "OnlineTimeLimit");
