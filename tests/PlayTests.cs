@@ -1,0 +1,107 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// A human hero's play: quests, foul fate, card effects, the activity feed and the debug card draw.
+public class PlayTests
+{
+	const string Start = "click Skip\nclick Offline\nclick Geralt/Human\nclick Triss/Off\nclick Yarpen/Off\nclick Dandelion/Off\nclick Goal1\nclick Start\nwait 2\n";
+	const string OpenDeck = "click Deck\nclick Items/{0}\nclick Card\n";
+	const string Draw = "click Items/{0}\nclick Draw\nclick CardView/Scroll/Items/{0}\nwait 2\n";
+
+	// Draws the cards through the debug panel (opening it first when asked).
+	static string Cards(bool show, string deck, params string[] ids)
+	{
+		var s = (show ? "click Show\n" : "") + string.Format(OpenDeck, deck);
+		for (int i = 0; i < ids.Length; i++) s += (i > 0 ? "click Card\n" : "") + string.Format(Draw, ids[i]);
+		return s;
+	}
+
+	// Geralt completes his quest at Vizima, which ends the game; then back to the menu and quit.
+	static string Finish(bool show) => Cards(show, "TrailCombat", "TCC_1", "TCC_2") + "click Inventory/Quest\nwait 1\nclick Items/QCC_1\nwait 12\nlook\nclick GameEndMenu\nclick Quit\n";
+
+	// J20: Geralt takes a quest, gains its evidence and completes it for its victory points.
+	[Fact]
+	public void QuestIsChosenAndCompletedForVictoryPoints()
+	{
+		var o = GameProcess.Run(Start + "click Items/QCC_1\nwait 2\nlook\n" + Finish(true));
+		Assert.Contains("Inventory/Quest/Name: Go to Vizima", o);
+		Assert.Contains("Quest/SideQuest2/Name: Gather 3 gold", o);
+		Assert.Contains("Quest/supportQuests/Name: Help at Vizima", o);
+		Assert.Contains("Geralt/victoryPointsLabels: Victory points: 8", o);
+		Assert.Contains("Geralt/completedQuestsLabels: Quests completed: 1", o);
+	}
+
+	// J21: a foul fate card spreads foul fate to a neighbouring region, told in the feed.
+	[Fact]
+	public void FoulFatePlacesBadFateOnARegion()
+	{
+		var o = GameProcess.Run(Start + "click Items/QCC_1\nwait 2\n" + Cards(true, "FateBad", "BFC_3") + "click ActivityButton\nwait 1\nlook\nclick ActivityButton\n" + Finish(false));
+		Assert.Contains("Label: Drew from Foul fate: Dark omen", o);
+		Assert.Contains("Label: Foul fate placed in [DuenCanell]", o);
+	}
+
+	// J22: every card of every deck parses, and every step its tasks name (nested and fail steps too) is a command the factory builds.
+	[Fact]
+	public void EveryCardOfEveryDeckParsesAndNamesKnownSteps()
+	{
+		if (GameStateController.Get == null)
+		{
+			var go = new GameObject("GameState");
+			go.SetActive(false);
+			var game = go.AddComponent<GameStateController>();
+			foreach (var f in typeof(GameStateController).GetFields())
+				if (f.FieldType == typeof(UIDeck)) f.SetValue(game, go.AddComponent<UIDeck>());
+			go.SetActive(true);
+		}
+		var steps = new HashSet<string>();
+		foreach (var file in Directory.GetFiles(Path.Combine(System.AppContext.BaseDirectory, "Resources", "Cards"), "*.json"))
+		{
+			Assert.NotEmpty(CardFactory.Get.createCards(Path.GetFileNameWithoutExtension(file)));
+			Steps(JSON.JsonDecode(File.ReadAllText(file)), steps);
+		}
+		var asm = typeof(CardFactory).Assembly;
+		var create = new[] { typeof(Hashtable), typeof(Command), typeof(Command) };
+		foreach (var name in steps)
+			Assert.True((asm.GetType(name + "Command") ?? asm.GetType(name))?.GetMethod("create", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.DeclaredOnly, null, create, null) != null, "unknown step " + name);
+		Assert.True(steps.Count > 30);
+	}
+
+	static void Steps(object json, HashSet<string> steps)
+	{
+		if (json is Hashtable t)
+		{
+			if (t["step"] is string s) steps.Add(s);
+			foreach (var v in t.Values) Steps(v, steps);
+		}
+		else if (json is ArrayList l) foreach (var v in l) Steps(v, steps);
+	}
+
+	// J25: the feed lists the hero's moves, hovering an entry shows its card, and a filter keeps another hero's only.
+	// With two heroes the game goes on after the quest, and no in-game way to quit is there yet: the run is stopped and its end read.
+	[Fact]
+	public void ActivityFeedShowsCardsAndFiltersByHero()
+	{
+		string o;
+		try { o = GameProcess.Run(Start.Replace("Triss/Off", "Triss/Human") + "click Items/QCC_1\nwait 2\nclick ActivityButton\nwait 1\nhover ActivityItem(Clone)_9.700016_0\nwait 1\nlook\nclick Filter/Triss\nwait 1\nlook\n", timeoutSeconds: 20); }
+		catch (System.TimeoutException e) { o = e.Message; }
+		var look = o.Substring(o.LastIndexOf("--- look ---"));
+		Assert.Contains("Activity/CardViewer/QCC_1/Title: Beast of Wyzima", o.Substring(0, o.Length - look.Length));
+		Assert.Contains("Activity/Panel/Filter/Geralt/Geralt: Geralt", look);
+		Assert.DoesNotContain("ActivityItem", look);
+	}
+
+	// J27: the debug panel lists the decks and a deck's cards, and draws the chosen card.
+	[Fact]
+	public void DebugPanelDrawsTheChosenCard()
+	{
+		var o = GameProcess.Run(Start + "click Items/QCC_1\nwait 2\nclick Show\nclick Deck\nlook\nclick Items/FateGood\nclick Card\nlook\nclick Items/GFC_1\nclick Draw\nwait 2\nlook\nclick CardView/Scroll/Items/GFC_1\nclick Confirmation/Confirm\nwait 2\n" + Finish(false));
+		var looks = o.Split("--- look ---");
+		Assert.Contains("Label: Golden Monster", looks[1]);
+		Assert.Contains("Label: [GFC_1] Purse", looks[2]);
+		Assert.Contains("CardView/Scroll/Items/GFC_1/Title: Purse", looks[3]);
+	}
+}
