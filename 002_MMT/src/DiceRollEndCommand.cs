@@ -32,7 +32,7 @@ class DiceRollEndCommand : Command
 		
 		RollDiceController.Get.CleanUpCard();
 		DiceController.Get.SetRollDiceMode(DiceController.Mode.IDLE);
-		HandController.Get.SetActionMode(false);
+		HandController.Get.SetActionMode(false, false);
 
 		next = new DelegateCommand(resetCharacterBattleActions, next);
 

@@ -21,9 +21,11 @@ static partial class Scene
         roll.resultPanel = Add<UIRollResultPanel>(panel, "Results");
         roll.resultPanel.grid = Add<UIGrid>(roll.resultPanel.gameObject, "Grid");
         Add<UIScrollView>(roll.resultPanel.gameObject);
+        Add<UIPanel>(roll.resultPanel.gameObject);
         var item = roll.resultPanel.rollResultItemPrefab = Prefab("ResultItem");
-        Add<UIRollResultItem>(item);
-        Add<UIDragDropItem>(item);
+        Add<UIRollResultItem>(item).highlite = Highlight(item);
+        Add<UIRollResultDropItem>(item);
+        Add<SideName>(item);
         Add<Rigidbody>(item);
         Add<BoxCollider>(item).tag = "Result";
         roll.succesPanel = Add<UIRollSuccesPanel>(panel, "Success");
@@ -39,9 +41,27 @@ static partial class Scene
         {
             var slot = Add<UIRollSuccesSlot>(row.gameObject, "Slot" + i);
             Add<UIDragDropContainer>(slot.gameObject);
+            slot.highlite = Highlight(slot.gameObject);
             Add<BoxCollider>(slot.gameObject);
             row.slots.Add(slot);
         }
         return row;
+    }
+
+    static DeactivableParticleSystem Highlight(GameObject parent)
+    {
+        var h = Add<DeactivableParticleSystem>(parent, "highlite");
+        Add<ColorablePlaygroundPresetLaserC>(h.gameObject);
+        return h;
+    }
+
+    // Names a result tile after its dice side (Sword, Shield, Sign, Dodge, Empty...), so the console drags one by what it shows.
+    class SideName : MonoBehaviour
+    {
+        void LateUpdate()
+        {
+            var ds = GetComponent<UIRollResultItem>().ds;
+            if (ds != null && name != ds.ToString()) name = ds.ToString();
+        }
     }
 }

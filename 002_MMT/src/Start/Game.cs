@@ -39,7 +39,12 @@ static partial class Scene
         Add<PlayerTurnSwitcher>(game.gameObject);
         var decks = Obj("Decks", game.gameObject);
         foreach (var f in typeof(GameStateController).GetFields())
-            if (f.FieldType == typeof(UIDeck)) f.SetValue(game, Add<UIDeck>(decks, f.Name));
+            if (f.FieldType == typeof(UIDeck))
+            {
+                var d = Add<UIDeck>(decks, f.Name);
+                d.reverseSpriteName = "Reverse-" + f.Name.Replace("Deck", "");
+                f.SetValue(game, d);
+            }
         game.QuestCombatDeck.cardPrefab = game.QuestMagicDeck.cardPrefab = game.QuestDiplomacyDeck.cardPrefab = questPrefab;
         game.hudCamera = Add<Camera>(ui, "HUD Camera");
         game.warTrack = Add<WarTrack>(game.gameObject, "WarTrack");

@@ -19,7 +19,7 @@ static partial class Scene
         hud.infoPanel = Add<InfoPanelController>(go, "Info");
         hud.infoPanel.hudMessagePrefab = Prefab("HudMessage");
         var msg = Add<HudMessage>(hud.infoPanel.hudMessagePrefab);
-        msg.buttonListener = Add<UIButtonDisabler>(Button(msg.gameObject, "Button")).GetComponent<UIEventListener>();
+        msg.buttonListener = Add<UIButtonDisabler>(msg.gameObject, "Button").GetComponent<UIEventListener>();
         Add<UIFixedTooltip>(go, "Tooltip");
 
         var note = hud.notificationSystem = Add<NotificationSystem>(go, "Notification");
@@ -30,6 +30,7 @@ static partial class Scene
         note.content = Text(note.view.gameObject, "Content", "");
         note.turnMessage = Add<UITurnMessage>(note.view.gameObject, "TurnMessage");
         note.die = Add<UIDie>(note.view.gameObject, "Die");
+        note.die.die = Add<MeshRenderer>(note.die.gameObject, "Model").gameObject;
         var act = note.action = Add<NotificationActionPanel>(note.view.gameObject, "Action");
         act.submitPanel = Add<NotificationActionSubmit>(act.gameObject, "Submit");
         act.confirmationPanel = Add<NotificationActionConfirmation>(act.gameObject, "Confirmation");
