@@ -4,12 +4,17 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Achievements and leaderboards (J9, J10, J34). The online service's stand-in keeps each user's stats and
-// each leaderboard in a file of its folder (lines "tag \t id \t key \t value"); the tests give it what
-// earlier play would have left there.
+// Achievements, statistics and the leaderboard (J9, J10, J34) as a played game earns them. The online service's
+// stand-in keeps each user's stats and each leaderboard in a file of its folder (lines "tag \t id \t key \t value").
 public class AchievementsTests
 {
-	const string List = "Menu/Achievements(Clone)/List/Grid/";
+	const string List = "Menu/Achievements(Clone)/List/Grid/", Lead = "Menu/Leaderboards(Clone)/";
+	const string Screens = "click Achievements\nwait 2\nlook\nclick Back\nwait 1\nclick Leaderboards\nwait 2\nlook\nclick Back\nwait 1\nclick Quit\n";
+
+	// Human Geralt completes his quest (the debug panel draws the evidence), which ends a quest-goal-1 game.
+	const string Game = "click Skip\nclick Offline\nclick Geralt/Human\nclick Triss/Off\nclick Yarpen/Off\nclick Dandelion/Off\nclick Goal1\nclick Start\nwait 2\n"
+		+ "click Items/QCC_1\nwait 2\nclick Show\nclick Deck\nclick Items/TrailCombat\nclick Card\nclick Items/TCC_1\nclick Draw\nclick CardView/Scroll/Items/TCC_1\nwait 2\n"
+		+ "click Card\nclick Items/TCC_2\nclick Draw\nclick CardView/Scroll/Items/TCC_2\nwait 2\nclick Inventory/Quest\nwait 1\nclick Items/QCC_1\nwait 12\nclick GameEndMenu\nclick Quit\n";
 
 	// The user the service's stand-in signs in, as it names its stats file.
 	static readonly string User = Regex.Replace(new[] { "STANDIN_USER", "USER" }.Select(Environment.GetEnvironmentVariable)
@@ -24,55 +29,35 @@ public class AchievementsTests
 	}
 
 	[Fact]
-	public void AchievementsScreenShowsEachWithItsProgress()
+	public void PlayedGameEarnsProgressAnUnlockAndAScoreKeptAcrossRestarts()
 	{
+		// Earlier play left 99 gold with the service, and another user's score.
 		var data = GameProcess.NewDataFolder();
-		Service(data, "stats/" + User, "S\t0\tGold\t150\n");
-		var output = GameProcess.Run("click Skip\nwait 1\nclick Achievements\nwait 2\nlook\nclick Back\nwait 1\nlook\nclick Quit\n", data);
-		Assert.Contains("Menu/Achievements(Clone)/Header: Unlocked 1 of 37", output);
-		// Gold 150 passes the first threshold (100): that one shows its own icon and no bar; the next ones show how far.
-		Assert.Contains(List + "Item-05/Icon [sprite ACH_WHERE_AM_I_GOING_TO_PUT_ALL_THIS]", output);
-		Assert.DoesNotContain(List + "Item-05/ProgressBg", output);
-		Assert.Contains(List + "Item-06/Title: Welcome to the Vivaldi Bank", output);
-		Assert.Contains(List + "Item-06/ProgressBg/Progress [sprite Achievement-Progress 30%]", output);
-		Assert.Contains(List + "Item-07/ProgressBg/Progress [sprite Achievement-Progress 15%]", output);
-		Assert.Contains(List + "Item-36/Description: Lose 100 victory points.", output);
-		Assert.Contains("clicked Menu/MainMenu/Default/Quit", output);
-	}
-
-	[Fact]
-	public void LeaderboardsScreenListsRankNameScoreAndAvatar()
-	{
-		var data = GameProcess.NewDataFolder();
+		var stats = Service(data, "stats/" + User, "S\t0\tGold\t99\n");
 		Service(data, "users/77", "N\t0\tciri\t\n");
-		Service(data, "lb/LEAD_MOST_VPS", "E\t77\tciri\t30\nE\t1000\t" + User + "\t5\n");
-		var output = GameProcess.Run("click Skip\nclick Offline\nclick Geralt/AI\nclick Triss/AI\nclick Yarpen/AI\nclick Dandelion/AI\nclick Goal1\n"
-			+ "click Start\nwait 240\nclick GameEnd(Clone)/Menu\nclick Leaderboards\nwait 2\nlook\nclick Back\nclick Quit\n", data);
-		Assert.Contains("clicked Menu/GameEnd(Clone)/Menu", output);
-		var look = output.Substring(output.LastIndexOf("--- look ---"));
-		Assert.Contains("Menu/Leaderboards(Clone)/Board/Value: Most victory points", look);
-		foreach (var (row, rank, name, score) in new[] { ("List/Grid/Item-000", "#1", "ciri", "30"), ("List/Grid/Item-001", "#2", User, "5"), ("Mine", "#2", User, "5") })
-		{
-			var at = "Menu/Leaderboards(Clone)/" + row + "/";
-			Assert.Contains(at + "Rank: " + rank + "\n" + at + "Avatar [texture blank-184]\n" + at + "Name: " + name + "\n" + at + "Score: " + score + "\n", look);
-		}
-		// The computer heroes' victory points count for no one: the player's score stays as it was.
-		Assert.DoesNotContain("Item-002", look);
-	}
-
-	[Fact]
-	public void ProgressIsKeptPerProfileAcrossARestartAndSentToTheService()
-	{
-		var data = GameProcess.NewDataFolder();
-		var stats = Service(data, "stats/" + User, "S\t0\tGold\t150\n");
-		GameProcess.Run("click Skip\nwait 2\nclick Quit\n", data);
+		Service(data, "lb/LEAD_MOST_VPS", "E\t77\tciri\t30\n");
+		Assert.Contains("clicked Menu/GameEnd(Clone)/Menu", GameProcess.Run(Game, data));
+		// The game's gold passes 100: the achievement is unlocked and sent with the counters.
 		Assert.Contains("\tACH_WHERE_AM_I_GOING_TO_PUT_ALL_THIS\t", File.ReadAllText(stats));
-		// Started again with the service out of reach, the profile's encrypted prefs still hold it.
+		// Restarted after the service lost the stats: the same user's profile holds them and sends them again.
+		File.Delete(stats);
+		var o = GameProcess.Run(Screens, data);
+		Assert.Contains("S\t0\tCompletedQuest\t1\n", File.ReadAllText(stats));
+		Assert.Contains("Menu/Achievements(Clone)/Header: Unlocked 1 of 37", o);
+		Assert.Contains(List + "Item-05/Icon [sprite ACH_WHERE_AM_I_GOING_TO_PUT_ALL_THIS]", o);
+		Assert.DoesNotContain(List + "Item-05/ProgressBg", o);
+		Assert.Contains(List + "Item-06/ProgressBg/Progress [sprite Achievement-Progress 20%]", o);
+		Assert.Contains(List + "Item-01/Description: Complete 100 quests.\n" + List + "Item-01/ProgressBg [sprite Achievement-Progress-Bg]\n", o);
+		Assert.Contains(List + "Item-01/ProgressBg/Progress [sprite Achievement-Progress 1%]", o);
+		Assert.Contains(List + "Item-27/ProgressBg/Progress [sprite Achievement-Progress 10%]", o);
+		Assert.Contains(Lead + "Board/Value: Most victory points", o);
+		foreach (var (row, rank, name, score) in new[] { ("List/Grid/Item-000", "#1", "ciri", "30"), ("List/Grid/Item-001", "#2", User, "8"), ("Mine", "#2", User, "8") })
+			Assert.Contains($"{Lead}{row}/Rank: {rank}\n{Lead}{row}/Avatar [texture blank-184]\n{Lead}{row}/Name: {name}\n{Lead}{row}/Score: {score}\n", o);
+		// With the service out of reach, the last profile's encrypted prefs still hold it.
 		Directory.Delete(Path.Combine(data, "lobbies"), true);
 		File.WriteAllText(Path.Combine(data, "lobbies"), "");
-		var output = GameProcess.Run("click Achievements\nwait 2\nlook\nclick Back\nwait 1\nclick Quit\n", data);
-		Assert.Contains("SignIn : onFailure", output);
-		Assert.Contains("Menu/Achievements(Clone)/Header: Unlocked 1 of 37", output);
-		Assert.Contains(List + "Item-06/ProgressBg/Progress [sprite Achievement-Progress 30%]", output);
+		o = GameProcess.Run("click Achievements\nwait 2\nlook\nclick Back\nwait 1\nclick Quit\n", data);
+		Assert.Contains("SignIn : onFailure", o);
+		Assert.Contains("Menu/Achievements(Clone)/Header: Unlocked 1 of 37", o);
 	}
 }

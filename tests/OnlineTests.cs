@@ -184,13 +184,94 @@ public class OnlineGameTests
 	}
 }
 
+// Online turns between two unpaced programs: each runs only on the lines it is given, so both get short waits in step.
+public class OnlineTurnTests
+{
+	static void Go(Player a, Player b, Func<bool> done)
+	{
+		for (var until = DateTime.Now.AddSeconds(60); !done(); Thread.Sleep(20))
+		{
+			if (DateTime.Now > until) { a.Dispose(); b.Dispose(); Assert.Fail(a.Output + b.Output); }
+			foreach (var p in new[] { a, b }) p.Send("wait 0.2\n");
+		}
+	}
+
+	static void Look(Player p, Player q, string text)
+	{
+		for (int i = 0, n = 0; i < 60 && !p.Output.Contains(text); i++, n = 0)
+		{
+			Go(p, q, () => ++n > 5);
+			p.Send("look\n");
+		}
+		Assert.Contains(text, p.Output);
+	}
+
+	// A private game; who rolls higher plays Triss first, at once taking a quest and moving to Novigrad.
+	static (Player, Player) Game(string filters)
+	{
+		var lobbies = GameProcess.NewDataFolder();
+		var a = new Player("alice", lobbies, OnlineTests.Lobby + filters + "type GameName g\nclick Private\n", paced: false);
+		var b = new Player("bob", lobbies, OnlineTests.Lobby, paced: false);
+		Go(a, b, () => a.Output.Contains("Waiting for others"));
+		b.Send("type GameName g\nclick Private\n");
+		Go(a, b, () => a.Output.Contains("UpdatePlayers cnt: 2"));
+		a.Send("click StartGame\n");
+		Go(a, b, () => b.Output.Contains("matchmakingSucessful"));
+		a.Send("click DiceController\n");
+		b.Send("click DiceController\n");
+		int n = 0;
+		Go(a, b, () => a.Output.Contains("OnVote() ") && b.Output.Contains("OnVote() ") && ++n > 10);
+		if (a.Output.Contains("OnVote() SLAVE")) (a, b) = (b, a);
+		a.Send("click Hero/Triss\nclick Confirm\n");
+		b.Send("click Hero/Geralt\nclick Confirm\n");
+		Go(a, b, () => a.Output.Contains("OnGameStart") && b.Output.Contains("OnGameStart"));
+		a.Send("wait 6\nlook\n");
+		Look(a, b, "Select a quest");
+		a.Send("click Items/" + Regex.Match(a.Output, @"Items/(Q\w+)/Title").Groups[1].Value + "\nwait 2\nclick Move\nwait 1\nclick Novigrad\n");
+		return (a, b);
+	}
+
+	// J32: the quest, the move with its lead, the investigation and the card picked are replayed on the other.
+	[Fact]
+	public void TheTurnIsReplayedOnTheOther()
+	{
+		var (p, q) = Game("");
+		using (p) using (q)
+		{
+			p.Send("wait 1\nclick Confirm\nwait 5\nclick Investigation\nwait 2\nclick Magic\nwait 3\nlook\n");
+			Look(p, q, "Choose a card");
+			var card = Regex.Match(p.Output, @"Items/(TMC_\d)/Title: (.+)").Groups;
+			p.Send("click Items/" + card[1] + "\nwait 3\n");
+			Look(q, p, "Drew from Magic investigation: " + card[2]);
+			foreach (var text in new[] { "Drew from Magic quests", "Action: Move", "Gained 1 lead(s)", "Action: Investigate", "combatLeadLabel: 1", "avatarName: Triss" })
+				Assert.Contains(text, q.Output);
+		}
+	}
+
+	// Idle past the one-minute limit, the turn ends as the code says: counted on both, a foul fate card drawn.
+	[Fact]
+	public void ATurnOverTheTimeLimitEndsWithFoulFate()
+	{
+		const string next = "click PrivateFilters/TimeLimit/Next\n";
+		var (p, q) = Game("click CustomizePrivate\n" + next + next + next);
+		using (p) using (q)
+		{
+			p.Send("wait 80\n");
+			Look(p, q, "ran out of time (1x) in turn 1");
+			Assert.Contains("Drew from Foul fate", p.Output);
+			q.Send("wait 3\nclick ActivityButton\nwait 1\n");
+			Look(q, p, "ran out of time (1x) in turn 1");
+		}
+	}
+}
+
 // One program as a person runs it, paced to the wall clock so that two of them keep one time.
 sealed class Player : IDisposable
 {
 	readonly Process process;
 	readonly StringBuilder output = new StringBuilder();
 
-	public Player(string user, string lobbies, string lines, string args = "")
+	public Player(string user, string lobbies, string lines, string args = "", bool paced = true)
 	{
 		var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Program.dll") + " " + args)
 		{
@@ -198,6 +279,7 @@ sealed class Player : IDisposable
 			WorkingDirectory = AppContext.BaseDirectory,
 		};
 		start.Environment.Remove("STANDIN_PACE");
+		if (!paced) start.Environment["STANDIN_PACE"] = "0";
 		start.Environment["STANDIN_DATA"] = GameProcess.NewDataFolder();
 		start.Environment["STANDIN_LOBBIES"] = lobbies;
 		start.Environment["STANDIN_USER"] = user;

@@ -104,4 +104,49 @@ public class PlayTests
 		Assert.Contains("Label: [GFC_1] Purse", looks[2]);
 		Assert.Contains("CardView/Scroll/Items/GFC_1/Title: Purse", looks[3]);
 	}
+
+	// J14: fast travel pays its path's gold (Carreras, 1); a place the hero can't pay for (Ebbing, 2) is refused. The hero ends away from the quest: the run is stopped.
+	[Fact]
+	public void FastTravelPaysGoldAndRefusesWhatTheHeroCantPay()
+	{
+		string o;
+		try { o = GameProcess.Run(Start + "click Items/QCC_1\nwait 2\nclick FastMove\nwait 1\nclick Ebbing\nclick Confirm\nclick Carreras\nclick Confirm\nwait 8\nlook\n", timeoutSeconds: 15); }
+		catch (System.TimeoutException e) { o = e.Message; }
+		Assert.Contains("Ebbing\nnothing to click: Confirm\nclicked Regions/Mahakam/Carreras\nclicked Game Root/MapSelectionInfo/MoveInfo(Clone)/Confirm", o);
+		Assert.Contains("Hand/goldLabel: 0", o);
+		Assert.Contains("Content: Fast travel draws a foul fate card.", o);
+	}
+
+	// J15, J21: a trap puts foul fate on the investigation, the hero draws again, and a blessing takes the foul fate off the action.
+	[Fact]
+	public void TrapAsksToDrawAgainAndFoulFateLeavesTheAction()
+	{
+		var o = GameProcess.Run(Start + "click Items/QCC_1\nwait 2\nclick Investigation\nwait 2\nclick Diplomacy\nwait 3\nclick Items/TDC_6\nwait 3\nclick Submit/Submit\nwait 3\nlook\nclick Confirmation/Confirm\nwait 3\nclick Items/TDC_1\nwait 3\n"
+			+ Cards(true, "FateGood", "GFC_18") + "click Confirmation/Confirm\nwait 2\nclick Submit/Submit\nclick Actions/Investigation\nwait 2\nlook\n" + Finish(false), seed: "5");
+		var looks = o.Split("--- look ---");
+		Assert.Contains("Title: A trap! Draw another card?", looks[1]);
+		Assert.Contains("Investigation/badFate [sprite BadFate]", looks[1]);
+		Assert.Contains("clicked Game Root/CardView/Scroll/Items/TDC_1", o);
+		Assert.DoesNotContain("badFate", looks[2]);
+	}
+
+	// J20: with 3 gold the side quest's row is used: the gold is paid and its victory points gained.
+	[Fact]
+	public void SideQuestIsCompletedFromItsRow()
+	{
+		var o = GameProcess.Run(Start + "click Items/QCC_1\nwait 2\n" + Cards(true, "FateGood", "GFC_1") + "click Confirmation/Confirm\nwait 2\nclick Quest/SideQuest2\nwait 5\nlook\n" + Finish(false));
+		Assert.Contains("SideQuest2/Name: [Done] Gather 3 gold", o);
+		Assert.Contains("Hand/victoryPointsLabel: 2", o);
+		Assert.Contains("Hand/goldLabel: 0", o);
+	}
+
+	// J21: foul fate placed on the hero's region is moved to a neighbour, and the war track places an enemy.
+	[Fact]
+	public void FoulFateMovesAndTheWarTrackPlacesAnEnemy()
+	{
+		var o = GameProcess.Run(Start + "click Items/QCC_1\nwait 2\n" + Cards(true, "TrailMagic", "TMC_5") + Cards(false, "FateGood", "GFC_5") + Cards(false, "FateBad", "BFC_6")
+			+ "wait 3\nclick ActivityButton\nwait 1\nlook\nclick ActivityButton\n" + Finish(false));
+		foreach (var s in new[] { "Foul fate placed in [Wyzima]", "Enemy removed from [Wyzima]", "Foul fate removed from [Wyzima]", "Foul fate placed in [DuenCanell]", "The war track advanced", "Enemy placed in [Wyzima]" })
+			Assert.Contains("Label: " + s, o);
+	}
 }

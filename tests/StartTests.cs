@@ -37,4 +37,17 @@ public class StartTests
 		Assert.Matches(@"GameEnd\(Clone\)/\w+/completedQuestsLabels: Quests completed: 1", output);
 		Assert.Contains("clicked Menu/GameEnd(Clone)/Menu", output);
 	}
+
+	[Fact]
+	public void InGameMenuTurnsAutoSaveOffAndExitsToTheMainMenu()
+	{
+		var output = GameProcess.Run("click Skip\nclick Offline\nclick Geralt/Human\nclick Triss/Off\nclick Yarpen/Off\nclick Dandelion/Off\n"
+			+ "click Goal1\nclick Start\nwait 2\nclick GameMenu\nwait 1\nlook\nclick AutoSave\nclick Exit\nwait 3\nlook\nclick Quit\n");
+		Assert.Contains("HUD/GameMenuOffline/AutoSave/Check [sprite Check]", output);
+		Assert.Contains("clicked Game Root/HUD/GameMenuOffline/Exit", output);
+		Assert.Contains("Menu/MainMenu/Default/Offline/MenuOffline: Local game", output);
+		// With auto-save off, leaving the game drops its save: the main menu shows none.
+		Assert.DoesNotContain("Saved: ", output);
+		Assert.Contains("clicked Menu/MainMenu/Default/Quit", output);
+	}
 }

@@ -206,6 +206,17 @@ static void friends(void) {
 	if (d) closedir(d);
 }
 
+/* a user signs in again with the lowest id it had before that no running process holds */
+static u64 known(const char *name) {
+	u64 id = 0; DIR *d = opendir(P("%s/users", root)); struct dirent *e; char *end;
+	while (d && (e = readdir(d))) {
+		u64 i = strtoull(e->d_name, &end, 10);
+		if (!*end && i && (!id || i < id) && !online(i) && !strcmp(uname(i), name)) id = i;
+	}
+	if (d) closedir(d);
+	return id;
+}
+
 /* ---- lobbies: lobbies/<id> holds O owner, X max, Y type, J joinable, D data, M member (key = pid), m member data ---- */
 typedef struct { i64 id; Tab s; long off; } J;
 static J jl[16]; static int nj;
@@ -388,8 +399,9 @@ void BindOperationalStateChangeListener(void *f) { cb[OPSTATE] = f; }
 static void signin(const char *name) {
 	if (lkfd < 0) { q(AUTH_FAIL, 0, 0, 1, 0, 0); return; }
 	if (!me) {
-		me = newid(); snprintf(myname, sizeof myname, "%s", name && *name ? name : "player");
-		lock(); Tab U = { 0 }; tadd(&U, 'N', 0, myname, ""); tadd(&U, 'P', getpid(), "", ""); tsave(&U, UP(me)); tfree(&U);
+		snprintf(myname, sizeof myname, "%s", name && *name ? name : "player");
+		lock(); me = known(myname); if (!me) me = newid();
+		Tab U = { 0 }; tadd(&U, 'N', 0, myname, ""); tadd(&U, 'P', getpid(), "", ""); tsave(&U, UP(me)); tfree(&U);
 		tload(&st, SP(myname)); unlock();
 	}
 	q(AUTH_OK, 0, 0, 0, 0, 0); q(OPSTATE, 0, 0, 3, 0, 0);

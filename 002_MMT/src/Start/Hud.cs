@@ -11,9 +11,18 @@ static partial class Scene
         hud.turnCountLabel = Text(hud.panel.gameObject, "Turn", "");
         hud.guestGoalLabel = Text(hud.panel.gameObject, "QuestGoal", "");
         hud.menuButton = Add<UIToggle>(hud.panel.gameObject, "GameMenu");
+        hud.menuButton.onChange.Add(new EventDelegate(hud, "onToggleMenu"));
+        Label(hud.menuButton.gameObject, "GameMenu");
         hud.ruleBookButton = Add<UIToggle>(hud.panel.gameObject, "RuleBook");
         Add<UIButtonDisabler>(hud.ruleBookButton.gameObject);
-        hud.autoSaveButton = Add<UIToggle>(hud.panel.gameObject, "AutoSave");
+        // The in-game menu the menu toggle opens (offline or online): back to the main menu; offline, the auto-save toggle too.
+        hud.menuOffliePanel = Add<UIAnimatedToogle>(go, "GameMenuOffline", false);
+        hud.menuOnlinePanel = Add<UIAnimatedToogle>(go, "GameMenuOnline", false);
+        foreach (var m in new[] { hud.menuOffliePanel, hud.menuOnlinePanel }) Button(m.gameObject, "Exit", hud, "onExit", "GameEndMenu");
+        hud.autoSaveButton = Add<UIToggle>(hud.menuOffliePanel.gameObject, "AutoSave");
+        hud.autoSaveButton.onChange.Add(new EventDelegate(hud, "onToggleAutoSave"));
+        hud.autoSaveButton.activeSprite = Sprite(hud.autoSaveButton.gameObject, "Check", "Check");
+        Label(hud.autoSaveButton.gameObject, "GameMenuAutoSave");
         hud.mapInfo = Add<UITweenable>(go, "MapInfo", false);
         Add<UIMessage>(hud.mapInfo.gameObject);
         hud.infoPanel = Add<InfoPanelController>(go, "Info");
@@ -70,6 +79,24 @@ static partial class Scene
         dice.die_2 = Choice(dice.gameObject, "Die2", sprite: true);
         dice.die_3 = Choice(dice.gameObject, "Die3", sprite: true);
         for (int i = 1; i <= 3; i++) dice.transform.Find("Die" + i).GetComponent<UISprite>().spriteName = "Die-Geralt-" + i;
+
+        // The AI speed: in AI turns a button shows the speed and opens the panel of three speeds (1x, 2x, 5x).
+        var speed = game.aiSpeedButton = Add<UITweenable>(hud.panel.gameObject, "AISpeed", false);
+        game.aiSpeedLabel = Text(speed.gameObject, "Label", "");
+        var speeds = game.aiSpeedPanel = Add<UIAnimatedToogle>(hud.panel.gameObject, "AISpeeds", false);
+        Add<UIButton>(speed.gameObject).onClick.Add(new EventDelegate(speeds, "toogle"));
+        var checks = new UISprite[3];
+        foreach (var (n, m) in new[] { (0, "OnAiSpeedFirst"), (1, "OnAiSpeedSecond"), (2, "OnAiSpeedThird") })
+        {
+            var t = Add<UIToggle>(speeds.gameObject, "Speed" + (n + 1));
+            t.group = 11;
+            t.startsActive = n == 0;
+            t.activeSprite = checks[n] = Sprite(t.gameObject, "Check", "Check");
+            t.GetComponent<UIButton>().onClick.Add(new EventDelegate(game, m));
+            Text(t.gameObject, "Label", new[] { game.aiSpeedFirst, game.aiSpeedSecond, game.aiSpeedThird }[n] + "x");
+            if (n == 0) game.aiSpeedFirstToogle = t;
+        }
+        (game.aiSpeedSecondCheck, game.aiSpeedThirdCheck) = (checks[1], checks[2]);
 
         var hand = Single<HandController>(ui, "Hand");
         Add<UITweenable>(hand.gameObject);

@@ -1,4 +1,5 @@
-// The start's scene: the in-game panels of the activity feed filters, card views and the debug card draw.
+// The start's scene: the in-game panels of the activity feed filters, card views, the quest rows and the debug card draw.
+using System.Linq;
 using UnityEngine;
 
 static partial class Scene
@@ -8,6 +9,11 @@ static partial class Scene
         // Card views and list entries carry their card id or value as their name, so the console clicks one of many.
         Add<Named>(cardPrefab);
         Add<Named>(questPrefab);
+
+        // The quest's side quest rows and its support quest row: a click uses the row's task while it is active.
+        var quest = ((HandController)singles[typeof(HandController)]).inventory.Quest;
+        quest.supportQuests = Add<InventorySubQuest>(quest.gameObject, "supportQuests");
+        foreach (var row in quest.sideQuests.Append(quest.supportQuests)) { Add<BoxCollider>(row.gameObject); Add<QuestRow>(row.gameObject); }
 
         // The deck choice shows the two decks' backs on its buttons.
         var draw = (NotificationActionDraw)((HUDController)singles[typeof(HUDController)]).notificationSystem.action.drawPanel;
@@ -84,6 +90,21 @@ static partial class Scene
         l.scrollBar = Add<UIScrollBar>(l.gameObject, "ScrollBar");
         Add<UIWidget>(l.scrollBar.gameObject);
         return l;
+    }
+
+    // Runs the current hero's trigger of the row's active side quest (of the shown quest) or of an active support quest (of another's quest).
+    class QuestRow : MonoBehaviour
+    {
+        void OnClick()
+        {
+            var hand = HandController.Get;
+            if (!hand.IsEnabled() || hand.IsActionMode()) return;
+            var q = hand.inventory.Quest.GetDeck().GetTop() as Quest;
+            int i = hand.inventory.Quest.sideQuests.IndexOf(GetComponent<InventorySubQuest>());
+            var d = GameStateController.Get.currentCharacter.cardDispatcher;
+            var t = d.GetAllTriggers().Find(x => x.taskParent.IsActive && (i < 0 ? x.taskParent is SupportQuest : q != null && i < q.sideQuests.Count && x.taskParent == q.sideQuests[i]));
+            if (t != null) CommandDispatcher.Get.InsertCommand(d.executeTrigger(t, null));
+        }
     }
 
     // Names its object after the card it shows or the value it stands for.

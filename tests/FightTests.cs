@@ -1,0 +1,56 @@
+using Xunit;
+
+// A human hero's fights (roll panel, rerolls, wounds) and rest.
+public class FightTests
+{
+	const string Start = "click Skip\nclick Offline\nclick Geralt/Human\nclick Triss/Off\nclick Yarpen/Off\nclick Dandelion/Off\nclick Goal1\nclick Start\nwait 2\nclick Items/QCC_1\nwait 2\nclick Show\n";
+	const string Draw = "click Deck\nclick Items/{0}\nclick Card\nclick Items/{1}\nclick Draw\nwait 2\nclick CardView/Scroll/Items/{1}\nwait 3\n";
+	const string Roll = "click DiceController\nwait 8\n";
+	const string Finish = "click Deck\nclick Items/TrailCombat\nclick Card\nclick Items/TCC_1\nclick Draw\nclick CardView/Scroll/Items/TCC_1\nwait 2\nclick Card\nclick Items/TCC_2\nclick Draw\nclick CardView/Scroll/Items/TCC_2\nwait 2\nclick Inventory/Quest\nwait 1\nclick Items/QCC_1\nwait 12\nclick GameEndMenu\nclick Quit\n";
+
+	static string Fight(string deck, string id) => string.Format(Draw, deck, id);
+
+	static string[] Looks(string o) => o.Split("--- look ---");
+
+	// J16: the ghoul needs two swords; both dragged into the attack row win it: 1 VP, 1 gold and a gold per sword above.
+	[Fact]
+	public void FightIsWonByPlacingSwords()
+	{
+		var o = GameProcess.Run(Start + Fight("EnemySmall", "ESC_3") + Roll + "look\ndrag Sword Row1/Slot2\ndrag Sword Row1/Slot3\nwait 2\nlook\nclick HudMessage(Clone)/Button\nwait 5\nlook\n" + Finish);
+		var l = Looks(o);
+		Assert.Contains("Success/Row1/Slot3/background [sprite SlotSword]", l[1]);
+		Assert.Contains("Results/Grid/Sword/background [sprite DiceResultSword]", l[1]);
+		Assert.Contains("Row1/header1/description: Success", l[2]);
+		Assert.Contains("Hand/victoryPointsLabel: 1", l[3]);
+		Assert.Contains("Hand/goldLabel: 4", l[3]);
+	}
+
+	// J16 and J19: a troll (a die blocked first) beats a roll of two swords: two wounds go on the chosen actions; resting removes both.
+	[Fact]
+	public void LostFightWoundsActionsAndRestHealsThem()
+	{
+		var o = GameProcess.Run(Start + Fight("EnemyBig", "EBC_1") + "click Die1\nwait 1\nlook\nwait 5\n" + Roll
+			+ "drag Sword Row1/Slot2\ndrag Sword Row1/Slot3\ndrag Shield Row2/Slot2\nwait 2\nclick HudMessage(Clone)/Button\nwait 5\nlook\nclick Submit/Submit\nwait 2\n"
+			+ "click Actions/Move\nclick Move/place/Confirm\nwait 2\nclick Actions/Development\nclick Development/place/Confirm\nwait 3\nlook\nclick Actions/Heal\nwait 2\nlook\nclick Submit/Submit\nwait 3\nlook\n" + Finish, seed: "2");
+		var l = Looks(o);
+		Assert.Contains("View/Title: Die blocked", l[1]);
+		Assert.Contains("View/Title: You received 2[Wound]", l[2]);
+		Assert.Contains("Actions/Move/wound [sprite Wound]", l[3]);
+		Assert.Contains("Actions/Development/wound [sprite Wound]", l[3]);
+		Assert.Contains("View/Title: Remove 2[Wound] or 1[WoundSevere]", l[4]);
+		Assert.DoesNotContain("[sprite Wound]", l[5]);
+		Assert.Contains("Actions/Heal/used [sprite Action-Used]", l[5]);
+	}
+
+	// PreventWound: Swallow, drunk during the roll, prevents the two wounds of the lost fight.
+	[Fact]
+	public void PotionPreventsTheWoundsOfALostFight()
+	{
+		var o = GameProcess.Run(Start + Fight("Development", "XPGC_12") + Fight("EnemyBig", "EBC_1") + "click Die1\nwait 5\n" + Roll
+			+ "click items/XPGC_12\nwait 3\ndrag Sword Row1/Slot2\ndrag Sword Row1/Slot3\ndrag Shield Row2/Slot2\nwait 2\nclick HudMessage(Clone)/Button\nwait 5\nlook\n" + Finish, seed: "2");
+		var l = Looks(o)[1];
+		Assert.Contains("XPGC_12/ChargeLabel: 0", l);
+		Assert.Contains("labelNormal: Actions left this turn: 2", l);
+		Assert.DoesNotContain("Wound", l);
+	}
+}
