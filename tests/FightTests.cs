@@ -42,15 +42,29 @@ public class FightTests
 		Assert.Contains("Actions/Heal/used [sprite Action-Used]", l[5]);
 	}
 
-	// PreventWound: Swallow, drunk during the roll, prevents the two wounds of the lost fight.
+	// PreventWound: Swallow, drunk before the throw, adds a shield (the roll has one) and prevents the two wounds of the lost attack.
 	[Fact]
 	public void PotionPreventsTheWoundsOfALostFight()
 	{
-		var o = GameProcess.Run(Start + Fight("Development", "XPGC_12") + Fight("EnemyBig", "EBC_1") + "click Die1\nwait 5\n" + Roll
-			+ "click items/XPGC_12\nwait 3\ndrag Sword Row1/Slot2\ndrag Sword Row1/Slot3\ndrag Shield Row2/Slot2\nwait 2\nclick HudMessage(Clone)/Button\nwait 5\nlook\n" + Finish, seed: "2");
+		var o = GameProcess.Run(Start + Fight("Development", "XPGC_12") + Fight("EnemyBig", "EBC_1") + "click Die1\nwait 5\nclick items/XPGC_12\nwait 3\n" + Roll
+			+ "drag Sword Row1/Slot2\ndrag Sword Row1/Slot3\ndrag Shield Row2/Slot2\ndrag Shield Row2/Slot3\nwait 2\nclick HudMessage(Clone)/Button\nwait 5\nlook\n" + Finish, seed: "2");
 		var l = Looks(o)[1];
 		Assert.Contains("XPGC_12/ChargeLabel: 0", l);
 		Assert.Contains("labelNormal: Actions left this turn: 2", l);
 		Assert.DoesNotContain("Wound", l);
+	}
+
+	// J22: Thunderbolt, drunk before the throw, adds its two swords to the troll roll (two rolled): three win the attack, so no wounds.
+	[Fact]
+	public void PotionAddsItsSidesToTheRoll()
+	{
+		var o = GameProcess.Run(Start + Fight("Development", "XPGC_8") + Fight("EnemyBig", "EBC_1") + "click Die1\nwait 5\nclick items/XPGC_8\nwait 3\n" + Roll
+			+ "look\ndrag Sword Row1/Slot2\ndrag Sword Row1/Slot3\ndrag Sword Row1/Slot4\ndrag Shield Row2/Slot2\nwait 2\nlook\nclick HudMessage(Clone)/Button\nwait 5\nlook\n" + Finish, seed: "2");
+		var l = Looks(o);
+		Assert.Equal(4, l[1].Split("Grid/Sword/").Length - 1);
+		Assert.Contains("XPGC_8/ChargeLabel: 0", l[1]);
+		Assert.Contains("Row1/header1/description: Success", l[2]);
+		Assert.Contains("labelNormal: Actions left this turn: 2", l[3]);
+		Assert.DoesNotContain("Wound", l[3]);
 	}
 }

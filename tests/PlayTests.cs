@@ -149,4 +149,19 @@ public class PlayTests
 		foreach (var s in new[] { "Foul fate placed in [Wyzima]", "Enemy removed from [Wyzima]", "Foul fate removed from [Wyzima]", "Foul fate placed in [DuenCanell]", "The war track advanced", "Enemy placed in [Wyzima]" })
 			Assert.Contains("Label: " + s, o);
 	}
+
+	// J20: Triss, human, teleports to Vizima on her 2nd turn, acts there and completes Geralt's support quest: 2 VP to her, 1 to him.
+	[Fact]
+	public void SupportQuestIsCompletedByTheOtherHeroAtItsLocation()
+	{
+		System.Func<string, string> M = to => $"click Move\nwait 1\nclick {to}\nwait 1\nclick Confirm\nwait 5\n", D = c => $"click Development\nwait 2\nclick cardButton\nwait 3\nclick Items/{c}\nwait 3\n";
+		const string End = "click HudMessage(Clone)/Button\nwait 3\nclick HudMessage(Clone)/Button\nwait 8\n";
+		var o = GameProcess.Run(Start.Replace("Triss/Off", "Triss/Human") + "click Items/QCC_1\nwait 2\n" + Cards(true, "FateGood", "GFC_5") + M("Maribor") + D("XPGC_12") + End
+			+ "click Items/QMC_2\nwait 2\n" + Cards(false, "Development", "XPTC_9") + M("Oxenfurt") + D("XPTC_6") + End + Cards(false, "FateGood", "GFC_5") + M("Vizima") + D("XPGC_8") + End
+			+ "click items/XPTC_9\nwait 8\n" + D("XPTC_2") + "click Quest/supportQuests\nwait 5\nclick ActivityButton\nwait 1\nlook\nclick ActivityButton\nclick GameMenu\nclick Exit\nwait 3\nclick Quit\n");
+		var look = o.Substring(o.LastIndexOf("--- look ---"));
+		Assert.Contains("Hand/victoryPointsLabel: 2", look);
+		Assert.Contains("Label: Completed a support quest: Help at Vizima", look);
+		Assert.Contains("Label: Gained 1 VP", look);
+	}
 }

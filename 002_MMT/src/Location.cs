@@ -322,7 +322,7 @@ public class Location : MonoBehaviour {
 		hideInfo();
 		
 		Command cmd = createMoveCommands(character);
-		if (activePath.cost > 0 && !freeTravel) {
+		if (GetActivPathCost() > 0) {
 			cmd = new ResourceCommand(new GoldResource(-GetActivPathCost()), cmd);
 		}
 		freeTravel = false;

@@ -116,6 +116,9 @@ static partial class Scene
         inv.Investigation = Pile(inv.gameObject, "Investigation", Card.Type.Trail);
         inv.Quest = Add<InventoryQuest>(inv.gameObject, "Quest");
         for (int i = 1; i <= 2; i++) inv.Quest.sideQuests.Add(Add<InventorySubQuest>(inv.Quest.gameObject, "SideQuest" + i));
+        // The delay notice: its tween shows and hides the label with it.
+        var delay = hand.delayedInfo = Add<DelayInfoController>(hand.gameObject, "delayedInfo");
+        delay.label = Add<UILabel>((delay.tweener = Add<UITweenable>(delay.gameObject, "Panel", false)).gameObject, "label");
 
         var view = Single<CardViewController>(ui, "CardView");
         var scroll = Add<UIScrollView>(view.gameObject, "Scroll");
