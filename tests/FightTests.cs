@@ -16,13 +16,17 @@ public class FightTests
 	[Fact]
 	public void FightIsWonByPlacingSwords()
 	{
-		var o = GameProcess.Run(Start + Fight("EnemySmall", "ESC_3") + Roll + "look\ndrag Sword Row1/Slot2\ndrag Sword Row1/Slot3\nwait 2\nlook\nclick HudMessage(Clone)/Button\nwait 5\nlook\n" + Finish);
+		var o = GameProcess.Run(Start + Fight("EnemySmall", "ESC_3") + Roll + "look\ndrag Sword Row1/Slot2\ndrag Sword Row1/Slot3\nwait 2\nlook\nclick HudMessage(Clone)/Button\nwait 5\nlook\n"
+			+ "click Quest/SideQuest1\nwait 2\nclick cardButton\nwait 3\nclick Items/GFC_4\nwait 3\nclick Confirmation/Cancel\nwait 3\nlook\n" + Finish);
 		var l = Looks(o);
 		Assert.Contains("Success/Row1/Slot3/background [sprite SlotSword]", l[1]);
 		Assert.Contains("Results/Grid/Sword/background [sprite DiceResultSword]", l[1]);
 		Assert.Contains("Row1/header1/description: Success", l[2]);
 		Assert.Contains("Hand/victoryPointsLabel: 1", l[3]);
 		Assert.Contains("Hand/goldLabel: 4", l[3]);
+		// J20: the slain monster completes the quest's side quest when its row is clicked: a good fortune card and 2 VP.
+		Assert.Contains("SideQuest1/Name: [Done] Slay a small monster", l[4]);
+		Assert.Contains("Hand/victoryPointsLabel: 3", l[4]);
 	}
 
 	// J16 and J19: a troll (a die blocked first) beats a roll of two swords: two wounds go on the chosen actions; resting removes both.
