@@ -30,6 +30,9 @@ static partial class Scene
         var msg = Add<HudMessage>(hud.infoPanel.hudMessagePrefab);
         msg.buttonListener = Add<UIButtonDisabler>(msg.gameObject, "Button").GetComponent<UIEventListener>();
         Add<UIFixedTooltip>(go, "Tooltip");
+        // The time-limit countdown: its label fades in and out with the panel the controller tweens.
+        var idle = hud.inactivity = Add<InvactivityController>(go, "inactivity");
+        idle.timeLabel = Add<UILabel>(idle.tweenTarget = Obj("Panel", idle.gameObject, null, false), "timeLabel");
 
         var note = hud.notificationSystem = Add<NotificationSystem>(go, "Notification");
         note.panel = Add<UITweenable>(note.gameObject, "Panel", false);
