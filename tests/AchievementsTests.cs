@@ -12,9 +12,7 @@ public class AchievementsTests
 	const string Screens = "click Achievements\nwait 2\nlook\nclick Back\nwait 1\nclick Leaderboards\nwait 2\nlook\nclick Back\nwait 1\nclick Quit\n";
 
 	// Human Geralt completes his quest (the debug panel draws the evidence), which ends a quest-goal-1 game.
-	const string Game = "click Skip\nclick Offline\nclick Geralt/Human\nclick Triss/Off\nclick Yarpen/Off\nclick Dandelion/Off\nclick Goal1\nclick Start\nwait 2\n"
-		+ "click Items/QCC_1\nwait 2\nclick Show\nclick Deck\nclick Items/TrailCombat\nclick Card\nclick Items/TCC_1\nclick Draw\nclick CardView/Scroll/Items/TCC_1\nwait 2\n"
-		+ "click Card\nclick Items/TCC_2\nclick Draw\nclick CardView/Scroll/Items/TCC_2\nwait 2\nclick Inventory/Quest\nwait 1\nclick Items/QCC_1\nwait 12\nclick GameEndMenu\nclick Quit\n";
+	static readonly string Game = PlayTests.Start + "click Items/QCC_1\nwait 2\n" + PlayTests.Finish(true, look: false);
 
 	// The user the service's stand-in signs in, as it names its stats file.
 	static readonly string User = Regex.Replace(new[] { "STANDIN_USER", "USER" }.Select(Environment.GetEnvironmentVariable)

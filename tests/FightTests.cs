@@ -3,10 +3,10 @@ using Xunit;
 // A human hero's fights (roll panel, rerolls, wounds) and rest.
 public class FightTests
 {
-	const string Start = "click Skip\nclick Offline\nclick Geralt/Human\nclick Triss/Off\nclick Yarpen/Off\nclick Dandelion/Off\nclick Goal1\nclick Start\nwait 2\nclick Items/QCC_1\nwait 2\nclick Show\n";
+	const string Start = PlayTests.Start + "click Items/QCC_1\nwait 2\nclick Show\n";
 	const string Draw = "click Deck\nclick Items/{0}\nclick Card\nclick Items/{1}\nclick Draw\nwait 2\nclick CardView/Scroll/Items/{1}\nwait 3\n";
 	const string Roll = "click DiceController\nwait 8\n";
-	const string Finish = "click Deck\nclick Items/TrailCombat\nclick Card\nclick Items/TCC_1\nclick Draw\nclick CardView/Scroll/Items/TCC_1\nwait 2\nclick Card\nclick Items/TCC_2\nclick Draw\nclick CardView/Scroll/Items/TCC_2\nwait 2\nclick Inventory/Quest\nwait 1\nclick Items/QCC_1\nwait 12\nclick GameEndMenu\nclick Quit\n";
+	static readonly string Finish = PlayTests.Finish(false, look: false);
 
 	static string Fight(string deck, string id) => string.Format(Draw, deck, id);
 

@@ -8,7 +8,7 @@ using Xunit;
 // A human hero's play: quests, foul fate, card effects, the activity feed and the debug card draw.
 public class PlayTests
 {
-	const string Start = "click Skip\nclick Offline\nclick Geralt/Human\nclick Triss/Off\nclick Yarpen/Off\nclick Dandelion/Off\nclick Goal1\nclick Start\nwait 2\n";
+	internal const string Start = "click Skip\nclick Offline\nclick Geralt/Human\nclick Triss/Off\nclick Yarpen/Off\nclick Dandelion/Off\nclick Goal1\nclick Start\nwait 2\n";
 	const string OpenDeck = "click Deck\nclick Items/{0}\nclick Card\n";
 	const string Draw = "click Items/{0}\nclick Draw\nclick CardView/Scroll/Items/{0}\nwait 2\n";
 
@@ -20,8 +20,8 @@ public class PlayTests
 		return s;
 	}
 
-	// Geralt completes his quest at Vizima, which ends the game; then back to the menu and quit.
-	static string Finish(bool show) => Cards(show, "TrailCombat", "TCC_1", "TCC_2") + "click Inventory/Quest\nwait 1\nclick Items/QCC_1\nwait 12\nlook\nclick GameEndMenu\nclick Quit\n";
+	// Geralt completes his quest at Vizima, which ends the game (the end panel looked at when asked); then back to the menu and quit.
+	internal static string Finish(bool show, bool look = true) => Cards(show, "TrailCombat", "TCC_1", "TCC_2") + "click Inventory/Quest\nwait 1\nclick Items/QCC_1\nwait 12\n" + (look ? "look\n" : "") + "click GameEndMenu\nclick Quit\n";
 
 	// J20: Geralt takes a quest, gains its evidence and completes it for its victory points.
 	[Fact]

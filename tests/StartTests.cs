@@ -41,8 +41,7 @@ public class StartTests
 	[Fact]
 	public void InGameMenuTurnsAutoSaveOffAndExitsToTheMainMenu()
 	{
-		var output = GameProcess.Run("click Skip\nclick Offline\nclick Geralt/Human\nclick Triss/Off\nclick Yarpen/Off\nclick Dandelion/Off\n"
-			+ "click Goal1\nclick Start\nwait 2\nclick GameMenu\nwait 1\nlook\nclick AutoSave\nclick Exit\nwait 3\nlook\nclick Quit\n");
+		var output = GameProcess.Run(PlayTests.Start + "click GameMenu\nwait 1\nlook\nclick AutoSave\nclick Exit\nwait 3\nlook\nclick Quit\n");
 		Assert.Contains("HUD/GameMenuOffline/AutoSave/Check [sprite Check]", output);
 		Assert.Contains("clicked Game Root/HUD/GameMenuOffline/Exit", output);
 		Assert.Contains("Menu/MainMenu/Default/Offline/MenuOffline: Local game", output);
