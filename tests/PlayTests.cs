@@ -105,14 +105,14 @@ public class PlayTests
 		Assert.Contains("CardView/Scroll/Items/GFC_1/Title: Purse", looks[3]);
 	}
 
-	// J14: fast travel pays its path's gold (Carreras, 1); a place the hero can't pay for (Ebbing, 2) is refused. The hero ends away from the quest: the run is stopped.
+	// J14: fast travel pays its path's gold (Carreras, 1); a place the hero can't pay for (Dillingen, 2) is refused. The hero ends away from the quest: the run is stopped.
 	[Fact]
 	public void FastTravelPaysGoldAndRefusesWhatTheHeroCantPay()
 	{
 		string o;
-		try { o = GameProcess.Run(Start + "click Items/QCC_1\nwait 2\nclick FastMove\nwait 1\nclick Ebbing\nclick Confirm\nclick Carreras\nclick Confirm\nwait 8\nlook\n", timeoutSeconds: 15); }
+		try { o = GameProcess.Run(Start + "click Items/QCC_1\nwait 2\nclick FastMove\nwait 1\nclick Dillingen\nclick Confirm\nclick Carreras\nclick Confirm\nwait 8\nlook\n", timeoutSeconds: 15); }
 		catch (System.TimeoutException e) { o = e.Message; }
-		Assert.Contains("Ebbing\nnothing to click: Confirm\nclicked Regions/Mahakam/Carreras\nclicked Game Root/MapSelectionInfo/MoveInfo(Clone)/Confirm", o);
+		Assert.Contains("Dillingen\nnothing to click: Confirm\nclicked Regions/Mahakam/Carreras\nclicked Game Root/MapSelectionInfo/MoveInfo(Clone)/Confirm", o);
 		Assert.Contains("Hand/goldLabel: 0", o);
 		Assert.Contains("Content: Fast travel draws a foul fate card.", o);
 	}
@@ -157,7 +157,7 @@ public class PlayTests
 		System.Func<string, string> M = to => $"click Move\nwait 1\nclick {to}\nwait 1\nclick Confirm\nwait 5\n", D = c => $"click Development\nwait 2\nclick cardButton\nwait 3\nclick Items/{c}\nwait 3\n";
 		const string End = "click HudMessage(Clone)/Button\nwait 3\nclick HudMessage(Clone)/Button\nwait 8\n";
 		var o = GameProcess.Run(Start.Replace("Triss/Off", "Triss/Human") + "click Items/QCC_1\nwait 2\n" + Cards(true, "FateGood", "GFC_5") + M("Maribor") + D("XPGC_12") + End
-			+ "click Items/QMC_2\nwait 2\n" + Cards(false, "Development", "XPTC_9") + M("Oxenfurt") + D("XPTC_6") + End + Cards(false, "FateGood", "GFC_5") + M("Vizima") + D("XPGC_8") + End
+			+ "click Items/QMC_2\nwait 2\n" + Cards(false, "Development", "XPTC_9") + M("Novigrad") + D("XPTC_6") + End + Cards(false, "FateGood", "GFC_5") + M("Vizima") + D("XPGC_8") + End
 			+ "click items/XPTC_9\nwait 8\n" + D("XPTC_2") + "click Quest/supportQuests\nwait 5\nclick ActivityButton\nwait 1\nlook\nclick ActivityButton\nclick GameMenu\nclick Exit\nwait 3\nclick Quit\n");
 		var look = o.Substring(o.LastIndexOf("--- look ---"));
 		Assert.Contains("Hand/victoryPointsLabel: 2", look);

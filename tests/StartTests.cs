@@ -27,10 +27,11 @@ public class StartTests
 		Assert.DoesNotContain("GAME STATE INIT", output);
 	}
 
+	// Seed 3 once left a computer hero offered fast travel with nowhere to go.
 	[Fact]
 	public void ComputerHeroesPlayAGameToItsEnd()
 	{
-		var output = GameProcess.Run(FourComputers + "click Goal1\nclick Start\nwait 600\nlook\nclick GameEnd(Clone)/Menu\nclick Quit\n");
+		var output = GameProcess.Run(FourComputers + "click Goal1\nclick Start\nwait 600\nlook\nclick GameEnd(Clone)/Menu\nclick Quit\n", seed: "3");
 		Assert.Contains("OnGameOver", output);
 		Assert.Contains("GameEnd(Clone)/questGoalLabel: Quest goal: 1", output);
 		// The winner has completed the quest goal.
