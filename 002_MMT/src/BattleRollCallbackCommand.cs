@@ -25,7 +25,7 @@ internal class BattleRollCallbackCommand : DiceRollCallbackCommand
         this.successInAttackOnly = successInAttackOnly;
     }
     /// <summary>
-    /// Shows or scores the result, then waits for RollResultWaitEnd before running the battle
+    /// Shows or scores the result, then dispatches RollResultEnd before running the battle
     /// branches.
     /// </summary>
     public override void OnDone(DiceSidesSet rollResult)

@@ -62,8 +62,7 @@ internal class BattleRollCommand : Command
         {
             battleOnly = (bool)parameters["battleOnly"];
         }
-        // battleOnly limits the roll to battle, special and universal dice rather than the
-        // character's own set.
+        // battleOnly limits the roll to the universal dice rather than the character's own set.
         var mode = (!battleOnly)
             ? GameStateController.Get.currentCharacter.DiceMode
             : DiceController.Mode.UNIVERSAL;
