@@ -58,6 +58,18 @@ public class FightTests
 		Assert.DoesNotContain("Wound", l);
 	}
 
+	// J22: Dandelion's Gambler rerolls the roll's empty die (a universal one): the roll comes back without it.
+	[Fact]
+	public void GamblerRerollsTheEmptyDie()
+	{
+		var o = GameProcess.Run(PlayTests.Start.Replace("Geralt/Human", "Geralt/Off").Replace("Dandelion/Off", "Dandelion/Human") + "click Items/QDC_1\nwait 2\nclick Show\n" + Fight("Development", "XPDC_7") + Fight("EnemySmall", "ESC_5")
+			+ Roll + "look\nclick items/XPDC_7\nwait 3\n" + Roll + "look\nclick GameMenu\nclick Exit\nwait 3\nclick Quit\n");
+		var l = Looks(o);
+		Assert.Contains("Grid/Empty/", l[1]);
+		Assert.Contains("Grid/Dodge/", l[2]);
+		Assert.DoesNotContain("Grid/Empty/", l[2]);
+	}
+
 	// J22: Thunderbolt, drunk before the throw, adds its two swords to the troll roll (two rolled): three win the attack, so no wounds.
 	[Fact]
 	public void PotionAddsItsSidesToTheRoll()

@@ -130,6 +130,18 @@ public class PlayTests
 		Assert.DoesNotContain("badFate", looks[2]);
 	}
 
+	// J21: an action under foul fate (Curse) is still used: Development develops, draws a foul fate card and loses its marker.
+	[Fact]
+	public void ActionUnderFoulFateIsUsedAndDrawsAFoulFateCard()
+	{
+		var o = GameProcess.Run(Start + "click Items/QCC_1\nwait 2\n" + Cards(true, "FateBad", "BFC_2") + "click Submit/Submit\nwait 2\nclick Development\nclick Development/place/Confirm\nwait 3\nclick Development\nwait 2\nclick cardButton\nwait 3\n"
+			+ "click Items/XPGC_12\nwait 3\nclick cardButton\nwait 3\nlook\nclick Items/BFC_35\nwait 2\nclick Confirmation/Confirm\nwait 3\nclick Submit/Submit\nwait 2\nclick Actions/Move\nclick Move/place/Confirm\nwait 3\n" + Finish(false));
+		var look = o.Split("--- look ---")[1];
+		Assert.Contains("inventoryXP/items/XPGC_12/Title: Swallow", look);
+		Assert.Contains("CardView/Scroll/Items/BFC_35/Title: Challenge", look);
+		Assert.DoesNotContain("badFate", look);
+	}
+
 	// J20: with 3 gold the side quest's row is used: the gold is paid and its victory points gained.
 	[Fact]
 	public void SideQuestIsCompletedFromItsRow()

@@ -32,9 +32,12 @@ internal class KillCardInventoryCommand : Command {
         ch.BindCard(card);
 
         // The kill waits for the card's close or hide animation only when the target is the
-        // current character. Team cards and other characters complete at once.
-        if (card.isYarpenTeam() || ch != GameStateController.Get.currentCharacter) {
+        // current character; other characters complete at once. Team cards have no inventory
+        // pile to close into, so the card view is hidden.
+        if (ch != GameStateController.Get.currentCharacter) {
             killCard.OnDone();
+        } else if (card.isYarpenTeam()) {
+            HandController.Get.inventory.Hide(killCard.OnDone);
         } else if (HandController.Get.isInteractiveMode() || GameStateController.Get.currentCharacter.isAIMode()) {
             card.IsBindToInventory = true;
             CardViewController.Get.onHide += killCard.OnDone;

@@ -283,7 +283,7 @@ public class UIAction : MonoBehaviour
             return;
         }
 
-        bool available = (slot & (ActionSlot.Used | ActionSlot.Wound | ActionSlot.BadFate | ActionSlot.Poison)) == 0;
+        bool available = (slot & (ActionSlot.Used | ActionSlot.Wound | ActionSlot.Poison)) == 0;
 
         if (available && enabled != false)
         {
