@@ -74,4 +74,16 @@ public class HeroTests
 			foreach (var s in runs[i].Item4.Skip(1)) Assert.Contains(s, look);
 		}
 	}
+
+	// J13, J20: after Triss's turn the carousel shows Yarpen's turn, the others in turn order (Dandelion, then Triss with
+	// her support quest) and none for Geralt (off); hovering Triss's element shows her standing.
+	[Fact]
+	public void CarouselFollowsTheTurn()
+	{
+		var o = Play("Triss Yarpen Dandelion", "click Items/QMC_3\nwait 2\n" + string.Format(Develop, "XPTC_6") + Special.Replace("look\n", "") + EndTurn
+			+ "hover Others/Triss\nlook\nclick GameMenu\nclick Exit\nwait 3\nclick Quit\n");
+		Assert.Matches(@"Current/Yarpen/victoryPoints: 0\n.*\n.*Others/Dandelion/victoryPoints: 0\n.*\n.*Others/Triss/supportQuestLabelParent/supportQuestLabel: Oxenfurt\n", o);
+		foreach (var s in new[] { "Current/Triss", "Geralt/victoryPoints" }) Assert.DoesNotContain(s, Last(o));
+		Assert.Contains("Tooltip/body: Victory points: 0\\nQuests completed: 0\\nSupport quest: Oxenfurt [Location]", o);
+	}
 }

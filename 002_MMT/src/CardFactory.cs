@@ -17,7 +17,8 @@
      "chargeAmount", "removeChargeAmount", "maxUseCount" (InitMaxUseCount): int;
    quest: "victoryPoints": int; "locationCondition", "resourceCondition", "payment", "paymentShort",
      "paymentDescription": text; "sideQuests": [ {task keys, "id", "fullBody", "shortBody",
-     "shortResource": text, "victoryPoints": int} ]; "supportQuest": {same, "supporterVictoryPoints": int};
+     "shortResource": text, "victoryPoints": int} ]; "supportQuest": {same, its "shortResource"
+     "<text> [<icon>]" (the player carousel shows the text and the sprite Support-<icon>), "supporterVictoryPoints": int};
    enemy (type with the Enemy bit): "attack", "defense", "special": int.
  text: a localization key / literal string, or a {"English": s, "Polish": s, ...} table.
  steps: one step table or a list of them, run in order:

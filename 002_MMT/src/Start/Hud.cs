@@ -1,4 +1,5 @@
-// The start's scene: the HUD, the hand with its actions and inventory, notifications, card view and activity feed.
+// The start's scene: the HUD, the hand with its actions and inventory, notifications, card view, activity feed and player carousel.
+using System.Linq;
 using UnityEngine;
 
 static partial class Scene
@@ -201,5 +202,60 @@ static partial class Scene
         var p = Add<InventoryPile>(parent, name);
         p.type = type;
         return p;
+    }
+
+    // The player carousel on the HUD: the hero whose turn it is (Current, one slot shown) and the others in turn order
+    // (Others, a row the code fits to the number of players); one element in each for each hero, named after it.
+    static void Carusel()
+    {
+        var panel = ((HUDController)singles[typeof(HUDController)]).panel.gameObject;
+        Carusel<PlayerCaruselVerticalElement>(panel, "Current", "y", 140, 0);
+        Carusel<PlayerCaruselHorizontalElement>(panel, "Others", "x", -140, 0, 140, 280).updateClip = true;
+    }
+
+    // Each of the element's clips, in the clip table's order, leaves it at a slot (the code's 140 apart): V-Mini-Avatar-Open
+    // above the shown slot, Close in it; 0N-H-Mini-Avatar in the row's slot N, the first left of the row.
+    static PlayerCaruselController Carusel<T>(GameObject parent, string name, string axis, params float[] slots) where T : PlayerCaruselElement
+    {
+        var c = Add<PlayerCaruselController>(parent, name);
+        var panel = Add<UIPanel>(c.gameObject);
+        panel.clipping = UIDrawCall.Clipping.SoftClip;
+        panel.SetRect(0, 0, 140, 140);
+        Add<CaruselView>(c.gameObject);
+        c.elements = game.GetComponent<PlayerTurnSwitcher>().characters.Select(h =>
+        {
+            var e = Add<T>(c.gameObject, h.name);
+            e.character = h;
+            Add<UIWidget>(e.gameObject);
+            e.supportQuestLabel = Add<UILabel>(e.supportQuestLabelParent = Obj("supportQuestLabelParent", e.gameObject), "supportQuestLabel");
+            e.supportQuestUsedSprite = Sprite(e.gameObject, "supportQuestUsedSprite", "Support-Done");
+            int i = 0;
+            foreach (AnimationState s in e.animation) s.clip.SetCurve("", typeof(Transform), "localPosition." + axis, new AnimationCurve(new Keyframe(s.length, slots[i++])));
+            // The hint that this hero's support quest can be helped: shown until the code deactivates it.
+            if (e is PlayerCaruselHorizontalElement o)
+            {
+                o.highlite = Add<DeactivableParticleSystem>(Sprite(e.gameObject, "highlite", "Highlight").gameObject);
+                o.highlite.autoDeactivateAfterActivation = false;
+                o.highlite.gameObject.SetActive(false);
+            }
+            return (PlayerCaruselElement)e;
+        }).ToArray();
+        return c;
+    }
+
+    // NGUI draws only what lies within a clipping panel: a carousel panel shows the elements inside its clip region, and
+    // keeps them in the hierarchy in the order they stand, so that look reads them in turn order.
+    class CaruselView : MonoBehaviour
+    {
+        void LateUpdate()
+        {
+            var clip = GetComponent<UIPanel>().baseClipRegion;
+            foreach (var e in GetComponent<PlayerCaruselController>().elements.OrderBy(x => x.transform.localPosition.x + x.transform.localPosition.y))
+            {
+                var p = e.transform.localPosition;
+                e.GetComponent<UIWidget>().alpha = Mathf.Abs(p.x - clip.x) <= clip.z / 2 && Mathf.Abs(p.y - clip.y) <= clip.w / 2 ? 1 : 0;
+                e.transform.SetAsLastSibling();
+            }
+        }
     }
 }

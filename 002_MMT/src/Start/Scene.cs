@@ -31,6 +31,8 @@ static partial class Scene
     {
         (typeof(UIAnimatedToogle), new[] { "Open", "Close" }), (typeof(UISelectionInfo), new[] { "Open", "Close" }),
         (typeof(HudMessage), new[] { "Message-Open", "Message-Close" }), (typeof(InventoryQuest), new[] { "Open-1-1-Any", "Close-1-1-Any" }),
+        (typeof(PlayerCaruselVerticalElement), new[] { "V-Mini-Avatar-Open", "V-Mini-Avatar-Close" }),
+        (typeof(PlayerCaruselHorizontalElement), new[] { "01-H-Mini-Avatar", "02-H-Mini-Avatar", "03-H-Mini-Avatar", "04-H-Mini-Avatar" }),
     };
     // Menu screens: each shows and hides with a UIAnimatedToogle on a widget, and starts hidden.
     static readonly Type[] panels =
@@ -57,6 +59,7 @@ static partial class Scene
         Game();
         Hud();
         Board();
+        Carusel();
         Dice();
         Play();
         foreach (var go in prefabs.ToArray()) FillTree(go);
