@@ -206,8 +206,8 @@ public class OnlineTurnTests
 		Assert.Contains(text, p.Output);
 	}
 
-	// A private game; who rolls higher plays Triss first, at once taking a quest and moving to Novigrad.
-	static (Player, Player) Game(string filters)
+	// A private game; who rolls higher plays Triss first, at once taking a quest and moving to Novigrad, unless idle.
+	static (Player, Player) Game(string filters, bool idle = false)
 	{
 		var lobbies = GameProcess.NewDataFolder();
 		var a = new Player("alice", lobbies, OnlineTests.Lobby + filters + "type GameName g\nclick Private\n", paced: false);
@@ -227,7 +227,7 @@ public class OnlineTurnTests
 		Go(a, b, () => a.Output.Contains("OnGameStart") && b.Output.Contains("OnGameStart"));
 		a.Send("wait 6\nlook\n");
 		Look(a, b, "Select a quest");
-		a.Send("click Items/" + Regex.Match(a.Output, @"Items/(Q\w+)/Title").Groups[1].Value + "\nwait 2\nclick Move\nwait 1\nclick Novigrad\n");
+		if (!idle) a.Send("click Items/" + Regex.Match(a.Output, @"Items/(Q\w+)/Title").Groups[1].Value + "\nwait 2\nclick Move\nwait 1\nclick Novigrad\n");
 		return (a, b);
 	}
 
@@ -248,12 +248,12 @@ public class OnlineTurnTests
 		}
 	}
 
-	// Idle past the one-minute limit, the turn ends as the code says: counted on both, a foul fate card drawn.
+	// Idle from the turn's start past the one-minute limit, the turn ends as the code says: counted on both, a foul fate card drawn.
 	[Fact]
 	public void ATurnOverTheTimeLimitEndsWithFoulFate()
 	{
 		const string next = "click PrivateFilters/TimeLimit/Next\n";
-		var (p, q) = Game("click CustomizePrivate\n" + next + next + next);
+		var (p, q) = Game("click CustomizePrivate\n" + next + next + next, true);
 		using (p) using (q)
 		{
 			p.Send("wait 80\n");
@@ -261,6 +261,7 @@ public class OnlineTurnTests
 			Assert.Contains("Drew from Foul fate", p.Output);
 			q.Send("wait 3\nclick ActivityButton\nwait 1\n");
 			Look(q, p, "ran out of time (1x) in turn 1");
+			Assert.Contains("Drew from Foul fate", q.Output);
 		}
 	}
 }

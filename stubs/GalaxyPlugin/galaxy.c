@@ -357,6 +357,7 @@ void ClearDebugMessage(void) { dbg[0] = 0; }
 int IsDebugMessage(void) { return dbg[0] != 0; }
 int TWAGInit(void) {
 	if (lkfd >= 0) return 1;
+	dbg[0] = 0;
 	const char *r = getenv("STANDIN_LOBBIES"); if (!r || !*r) r = "/tmp/galaxy-lobbies";
 	char b[512]; snprintf(b, sizeof b, "%s", r);
 	for (char *s = b + 1; *s; s++) if (*s == '/') { *s = 0; mkdir(b, 0777); *s = '/'; }

@@ -180,9 +180,10 @@ public class UICamera : MonoBehaviour
     }
 
     // ---- pointer ----
+    // The pointer's position is in screen pixels from the bottom-left corner, with the world's origin at the screen's middle.
     static void PointAt(GameObject go)
     {
-        lastTouchPosition = go.transform.position;
+        lastTouchPosition = (Vector2)go.transform.position + new Vector2(Screen.width, Screen.height) / 2;
         currentTouch = new MouseOrTouch { pos = lastTouchPosition, current = go };
         if (hoveredObject == go) return;
         if (hoveredObject)
