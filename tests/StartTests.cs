@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 // The start, the offline setup and a whole game of computer heroes, through the program as it runs.
@@ -30,11 +32,18 @@ public class StartTests
 	[Fact]
 	public void ComputerHeroesPlayAGameToItsEnd()
 	{
-		var output = GameProcess.Run(FourComputers + "click Goal1\nclick Start\nwait 600\nlook\nclick GameEnd(Clone)/Menu\nclick Quit\n");
+		// Play again is clicked the moment it shows, while the game-end panel opens; the second game is played to its end.
+		var replay = string.Concat(Enumerable.Repeat("click Replay\n", 10));
+		var output = GameProcess.Run(FourComputers + "click Goal1\nclick Start\n" + replay + "wait 600\nlook\nclick GameEnd(Clone)/Menu\nclick Quit\n");
+		Assert.Contains("clicked Menu/GameEnd(Clone)/Replay\nWarning: GAME STATE INIT", output);
 		Assert.Contains("OnGameOver", output);
 		Assert.Contains("GameEnd(Clone)/questGoalLabel: Quest goal: 1", output);
 		// The winner has completed the quest goal.
 		Assert.Matches(@"GameEnd\(Clone\)/\w+/completedQuestsLabels: Quests completed: 1", output);
+		// The heroes are listed in their rank order, the flag under the first to reach the quest goal.
+		var points = Regex.Matches(output, @"victoryPointsLabels: Victory points: (\d+)").Select(m => int.Parse(m.Groups[1].Value)).ToList();
+		Assert.Equal(points.OrderByDescending(p => p), points);
+		Assert.Matches(@"/(\w+)/completAsFirstFlag \[sprite Game-End-Flag-First\]\n.*/\1/victoryPointsLabels.*\n.*/\1/completedQuestsLabels: Quests completed: 1", output);
 		Assert.Contains("clicked Menu/GameEnd(Clone)/Menu", output);
 	}
 

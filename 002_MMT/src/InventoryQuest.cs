@@ -174,6 +174,10 @@ public class InventoryQuest : MonoBehaviour
 		{
 			BindCard(newCard as Quest);
 		}
+		else
+		{
+			renderEmpty();
+		}
 	}
 	private void renderEmpty(){
 		Name.text = string.Empty;
@@ -186,6 +190,7 @@ public class InventoryQuest : MonoBehaviour
 		{
 			sq.renderEmpty();
 		}
+		supportQuests.renderEmpty();
 
 		RenderHiglite(false);
 	}
@@ -202,6 +207,7 @@ public class InventoryQuest : MonoBehaviour
 		
 		VP.text = string.Format("{0}", quest.currentVictoryPoints);
 		
+		Flag.enabled = true;
 		Utils.setSprite(Flag, quest.description.flagMini, true);
 		
 		int index = 0;

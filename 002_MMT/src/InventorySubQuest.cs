@@ -13,6 +13,10 @@ public class InventorySubQuest : MonoBehaviour {
 	public void renderEmpty(){
 		Name.text = string.Empty;
 		Resource.text = string.Empty;
+		if(VictoryPoints != null)
+		{
+			VictoryPoints.text = string.Empty;
+		}
 	}
 	public void render(SideQuest sideQuest){	
 

@@ -47,12 +47,6 @@ public class NotificationSystem : MonoBehaviour
         {
             var msg = new MessageGameState(Message.ContentType.GAME, "MsgGameOver");
             msg.setSfx("Game-Over");
-            msg.onShow = (delegate(GameObject go)
-            {
-                // Game over closes itself through the usual timer once it is shown, although
-                // nothing else sets a delay for it.
-                HUDController.Get.notificationSystem.AutoColapse();
-            });
 
             HUDController.Get.renderEmpty();
             return msg;

@@ -78,6 +78,9 @@ public class UIAnimatedToogle : MonoBehaviour {
 	}
 	
 	protected virtual void animate(bool isExpand) {
+		// The animation under way, if any, is dropped, so a reversed collapse never finishes and
+		// switches the object off after the expand.
+		StopAllCoroutines();
 		destroing = !isExpand;
 		StartCoroutine(animation.PlayWithOptions(!isExpand ? ColapseAnimation : ExpandAnimation, () => OnFinishedAnimation(isExpand)));
 	}

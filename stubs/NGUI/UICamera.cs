@@ -331,11 +331,12 @@ public class UICamera : MonoBehaviour
         currentTouch = null;
     }
 
-    // Every visible label's text, sprite's name (and fill, when partly filled) and named texture, in hierarchy order.
+    // Every visible label's text, sprite's name (and fill, when partly filled) and named texture, in hierarchy order,
+    // save that a parent's children come left to right where their x positions differ, as on the screen.
     static void Look()
     {
         var sb = new StringBuilder("--- look ---\n");
-        foreach (var go in Engine.All())
+        foreach (var go in Engine.roots.ToArray().SelectMany(r => LeftToRight(r.transform)))
         {
             if (!go.activeInHierarchy) continue;
             foreach (var wd in go.GetComponents<UIWidget>())
@@ -347,5 +348,13 @@ public class UICamera : MonoBehaviour
             }
         }
         Console.Write(sb.Append("--- end ---\n").ToString());
+    }
+
+    static IEnumerable<GameObject> LeftToRight(Transform t)
+    {
+        if (t.dead) yield break;
+        yield return t.gameObject;
+        foreach (var k in t.kids.OrderBy(k => k.localPosition.x).ToArray())
+            foreach (var go in LeftToRight(k)) yield return go;
     }
 }

@@ -109,6 +109,7 @@ static partial class Scene
     {
         var p = Add<UIPlayerPlace>(parent, name);
         Sprite(p.gameObject, "Avatar", "Character-" + name);
+        p.completAsFirstFlag = Sprite(p.gameObject, "completAsFirstFlag", "Game-End-Flag-First").gameObject;
         return p;
     }
 }
