@@ -34,7 +34,7 @@ public class StartTests
 	public void ComputerHeroesPlayAGameToItsEnd()
 	{
 		// Play again is clicked the moment it shows, while the game-end panel opens; the second game is played to its end.
-		var replay = string.Concat(Enumerable.Repeat("click Replay\n", 10));
+		var replay = string.Concat(Enumerable.Repeat("click Replay\n", 18));
 		var output = GameProcess.Run(FourComputers + "click Goal1\nclick Start\n" + replay + "wait 600\nlook\nclick GameEnd(Clone)/Menu\nclick Quit\n", seed: "3");
 		Assert.Contains("clicked Menu/GameEnd(Clone)/Replay\nWarning: GAME STATE INIT", output);
 		Assert.Contains("OnGameOver", output);
