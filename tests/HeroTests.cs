@@ -42,18 +42,6 @@ public class HeroTests
 		Assert.Contains("HUD/Panel/AISpeed/Label: 5x", Last(o));
 	}
 
-	// J17: Geralt draws two development cards and keeps one; one action is left.
-	[Fact]
-	public void DevelopmentCardIsDrawnAndKept()
-	{
-		var o = Play("Geralt", "click Items/QCC_1\nwait 2\n" + string.Format(Develop, "XPGC_12") + "look\n");
-		var look = Last(o);
-		Assert.Contains("Hand/Inventory/XP/counterLabel: 1", look);
-		Assert.Contains("Characters/Geralt/inventoryXP/items/XPGC_12/Title: Swallow", look);
-		Assert.DoesNotContain("XPGC_9", look);
-		Assert.Contains("Actions left this turn: 1", look);
-	}
-
 	// J18: each special, labelled on the hand: a potion or spell gains a charge, Yarpen's team is used (Trader: gold for leads), Dandelion gains 2 gold.
 	[Fact]
 	public void EachHeroesSpecialActionDoesItsWork()

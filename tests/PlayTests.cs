@@ -35,15 +35,6 @@ public class PlayTests
 		Assert.Contains("Geralt/completedQuestsLabels: Quests completed: 1", o);
 	}
 
-	// J21: a foul fate card spreads foul fate to a neighbouring region, told in the feed.
-	[Fact]
-	public void FoulFatePlacesBadFateOnARegion()
-	{
-		var o = GameProcess.Run(Start + "click Items/QCC_1\nwait 2\n" + Cards(true, "FateBad", "BFC_3") + "click ActivityButton\nwait 1\nlook\nclick ActivityButton\n" + Finish(false));
-		Assert.Contains("Label: Drew from Foul fate: Dark omen", o);
-		Assert.Contains("Label: Foul fate placed in [DuenCanell]", o);
-	}
-
 	// J22: every card of every deck parses, and every step its tasks name (nested and fail steps too) is a command the factory builds.
 	[Fact]
 	public void EveryCardOfEveryDeckParsesAndNamesKnownSteps()

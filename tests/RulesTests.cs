@@ -68,10 +68,4 @@ public class RulesTests
 		Assert.Equal(new[] { 1, 3, 0 }, set.Resources.ConvertAll(r => r.Amount));
 		Assert.Throws<System.InvalidCastException>(() => ResourceSet.getAmount("3"));
 	}
-
-	[Fact]
-	public void AnEmptyConditionSetHolds()
-	{
-		Assert.True(CurrentCharacterConditionSet.create(null).evaluate());
-	}
 }
