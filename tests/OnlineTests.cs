@@ -125,7 +125,7 @@ public class OnlineTests
 public class OnlineGameTests
 {
 	// Both in one lobby, the vote started, the turn order rolled; then each picks a hero and votes.
-	static (Player, Player) Setup(string lobbies, string votesA, string votesB)
+	static (Player, Player) Setup(string lobbies, string votesA, string votesB, string pickB = "click Hero/Triss\n")
 	{
 		var a = new Player("alice", lobbies, OnlineTests.Lobby + "click Public\n");
 		var b = new Player("bob", lobbies, OnlineTests.Lobby);
@@ -133,7 +133,7 @@ public class OnlineGameTests
 		b.Send("click Public\n");
 		Assert.True(a.WaitFor("UpdatePlayers cnt: 2 - alice, bob"), a.Output);
 		a.Send("click StartGame\nwait 4\nclick DiceController\nclick Hero/Geralt\n" + votesA + "click Confirm\n");
-		b.Send("wait 4\nclick DiceController\nclick Hero/Triss\n" + votesB + "click Confirm\n");
+		b.Send("wait 4\nclick DiceController\n" + pickB + votesB + "click Confirm\n");
 		return (a, b);
 	}
 
@@ -160,6 +160,15 @@ public class OnlineGameTests
 				Assert.True(p.WaitFor("Game Root/HUD/Panel/QuestGoal: Quest goal: 5"), p.Output);
 			}
 		}
+	}
+
+	// Confirm with no hero picked is refused until the pick's time runs out and picks one at random; then the game starts.
+	[Fact]
+	public void ConfirmWithNoHeroWaitsForTheRandomPick()
+	{
+		var (a, b) = Setup(GameProcess.NewDataFolder(), "", "", "");
+		using (a) using (b)
+			foreach (var p in new[] { a, b }) Assert.True(p.WaitFor("OnGameStart"), p.Output);
 	}
 
 	[Fact]

@@ -23,7 +23,7 @@ public class StartTests
 	public void StartIsRefusedWhenNoHeroPlays()
 	{
 		var output = GameProcess.Run("click Skip\nclick Offline\nclick Geralt/Off\nclick Triss/Off\nclick Yarpen/Off\nclick Dandelion/Off\nwait 1\nclick Start\nwait 2\nclick Back\nclick Quit\n");
-		Assert.Contains("All players disabled", output);
+		Assert.Contains("nothing to click: Start", output);
 		Assert.DoesNotContain("GAME STATE INIT", output);
 	}
 

@@ -29,6 +29,8 @@ static partial class Scene
         hud.infoPanel.hudMessagePrefab = Prefab("HudMessage");
         var msg = Add<HudMessage>(hud.infoPanel.hudMessagePrefab);
         msg.buttonListener = Add<UIButtonDisabler>(msg.gameObject, "Button").GetComponent<UIEventListener>();
+        // The confirm of a card selection (e.g. the spell to charge): shown with the selector message, live once enough are chosen.
+        Label((hud.infoPanel.confirmButto = Add<UIBasicButton>(hud.infoPanel.gameObject, "Confirm", false)).gameObject, "CONFIRM");
         Add<UIFixedTooltip>(go, "Tooltip");
         // The time-limit countdown: its label fades in and out with the panel the controller tweens.
         var idle = hud.inactivity = Add<InvactivityController>(go, "inactivity");
@@ -132,6 +134,8 @@ static partial class Scene
         feed.activityPanel = Add<UIActivityPanel>(feed.gameObject, "Panel", false);
         feed.activityPanel.activityPrefab = Prefab("ActivityItem");
         Add<UIActivityItem>(feed.activityPanel.activityPrefab);
+        // Who is thinking: in the header, which the panel shows only in a computer or online hero's turn.
+        feed.activityPanel.status = Text((feed.activityPanel.header = Add<UITweenable>(feed.activityPanel.gameObject, "header", false)).gameObject, "status", "");
 
         var map = Single<MapSelectionInfoController>(ui, "MapSelectionInfo");
         map.moveInfoPrefab = Prefab("MoveInfo");

@@ -51,10 +51,13 @@ static partial class Scene
         off.yarpen = Mode(off.gameObject, Character.Type.YARPEN);
         off.dandelion = Mode(off.gameObject, Character.Type.DANDELION);
         var goal = off.questGoalSelector = Add<UIQuestGoal>(off.gameObject, "QuestGoal");
-        Label(goal.gameObject, "QuestGoalLabel");
+        var goalLabel = Text(goal.gameObject, "QuestGoalLabel", "");
         goal.one = Select(goal.gameObject, "Goal1", "1");
         goal.three = Select(goal.gameObject, "Goal3", "3");
         goal.five = Select(goal.gameObject, "Goal5", "5");
+        // The label names the goal whose mark shows, filled as the game fills its format keys.
+        foreach (var (s, n) in new[] { (goal.one, 1), (goal.three, 3), (goal.five, 5) })
+            s.selectedState.icon.onStart = open => { if (open) goalLabel.text = string.Format(DynamicLocalization.instance.Get("QuestGoalLabel"), n); };
 
         var end = Prefab("GameEnd");
         var e = Add<SetupGameEnd>(end);

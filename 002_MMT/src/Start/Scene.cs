@@ -114,6 +114,8 @@ static partial class Scene
         if (c is UITweener tw) tw.duration = 0.25f;
         foreach (var (key, names) in clips) if (key.IsAssignableFrom(t)) Clips(go, names);
         if (c is UIDeck deck && deck.cardPrefab == null) deck.cardPrefab = cardPrefab;
+        // A disabler greys out the button it sits on (the field left empty in the scene, as its Awake expects).
+        if (c is UIButtonDisabler d) d.button = go.GetComponent<UIButton>();
         return c;
     }
 
