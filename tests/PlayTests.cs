@@ -72,13 +72,10 @@ public class PlayTests
 	}
 
 	// J25: the feed lists the hero's moves, hovering an entry shows its card, and a filter keeps another hero's only.
-	// With two heroes the game goes on after the quest, and no in-game way to quit is there yet: the run is stopped and its end read.
 	[Fact]
 	public void ActivityFeedShowsCardsAndFiltersByHero()
 	{
-		string o;
-		try { o = GameProcess.Run(Start.Replace("Triss/Off", "Triss/Human") + "click Items/QCC_1\nwait 2\nclick ActivityButton\nwait 1\nhover ActivityItem(Clone)_9.700016_0\nwait 1\nlook\nclick Filter/Triss\nwait 1\nlook\n", timeoutSeconds: 20); }
-		catch (System.TimeoutException e) { o = e.Message; }
+		var o = GameProcess.Run(Start.Replace("Triss/Off", "Triss/Human") + "click Items/QCC_1\nwait 2\nclick ActivityButton\nwait 1\nhover ActivityItem(Clone)_9.700016_0\nwait 1\nlook\nclick Filter/Triss\nwait 1\nlook\nclick ActivityButton\nclick GameMenu\nclick Exit\nwait 3\nclick Quit\n");
 		var look = o.Substring(o.LastIndexOf("--- look ---"));
 		Assert.Contains("Activity/CardViewer/QCC_1/Title: Beast of Wyzima", o.Substring(0, o.Length - look.Length));
 		Assert.Contains("Activity/Panel/Filter/Geralt/Geralt: Geralt", look);
