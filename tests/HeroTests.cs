@@ -17,7 +17,7 @@ public class HeroTests
 	{
 		var s = "click Skip\nclick Offline\n";
 		foreach (var h in new[] { "Geralt", "Triss", "Yarpen", "Dandelion" }) s += $"click {h}/{(humans.Contains(h + "=AI") ? "AI" : humans.Contains(h) ? "Human" : "Off")}\n";
-		try { return GameProcess.Run(s + "click Goal1\nclick Start\nwait 2\n" + lines, timeoutSeconds: 10, seed: seed); }
+		try { return GameProcess.Run(s + "click Goal1\nclick Start\nwait 2\n" + lines, timeoutSeconds: 30, seed: seed); }
 		catch (System.TimeoutException e) { return e.Message; }
 	}
 

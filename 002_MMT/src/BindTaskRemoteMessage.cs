@@ -10,7 +10,6 @@ public class BindTaskRemoteMessage : BasicRemoteMessage {
     public int task;
     public Character.Type characterType;
     public Hashtable conditionJson;
-    public bool boundBySender;
 
     public BindTaskRemoteMessage() {
     }
@@ -23,7 +22,6 @@ public class BindTaskRemoteMessage : BasicRemoteMessage {
         task = AutoSave.TaskIndex(trigger.taskParent);
         characterType = character.characterType;
         this.conditionJson = conditionJson;
-        this.boundBySender = boundBySender;
     }
 
     /// <summary>

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 // The board camera: flies to a point or the current hero and follows the moving figurine in simulated time.
-// Post effects (bloom, desaturate, remote) and the action mode only keep their state; nothing is drawn.
+// Post effects (bloom, desaturate, remote) and the action mode draw nothing, so their switches do nothing.
 public class BoardCameraController : MonoBehaviour
 {
     private static BoardCameraController instance;
@@ -12,11 +12,6 @@ public class BoardCameraController : MonoBehaviour
 
     public Behaviour orbitCamera;
     public float flyTime = 1f;
-
-    public bool actionMode { get; private set; }
-    public bool bloomMode { get; private set; }
-    public bool desaturateMode { get; private set; }
-    public bool remoteMode { get; private set; }
 
     private Vector3 startPosition, from, to;
     private float flyStart, flyDuration;
@@ -58,13 +53,12 @@ public class BoardCameraController : MonoBehaviour
     {
         flying = following = false;
         transform.position = startPosition;
-        actionMode = bloomMode = desaturateMode = remoteMode = false;
     }
 
-    public void SetActionMode(bool isActive) { actionMode = isActive; }
-    public void SetBloomMode(bool isActive) { bloomMode = isActive; }
-    public void SetDesaturate(bool isActive) { desaturateMode = isActive; }
-    public void SetRemoteMode(bool isActive) { remoteMode = isActive; }
+    public void SetActionMode(bool isActive) { }
+    public void SetBloomMode(bool isActive) { }
+    public void SetDesaturate(bool isActive) { }
+    public void SetRemoteMode(bool isActive) { }
 
     public void SetCameraGestures(bool isActive)
     {

@@ -8,8 +8,5 @@ public enum CharacterMode
     OTHERS = 1 << 1,
     _MOST_VP = 1 << 2,
     _SELECT = 1 << 3,
-    ALL_MOST_VP = ALL | _MOST_VP,
-    ALL_SELECT = ALL | _SELECT,
-    OTHERS_MOST_VP = OTHERS | _MOST_VP,
-    OTHERS_SELECT = OTHERS | _SELECT
+    ALL_MOST_VP = ALL | _MOST_VP
 }

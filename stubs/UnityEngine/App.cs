@@ -22,10 +22,8 @@ namespace UnityEngine
         public static void Quit() => Engine.quit = true;
         public static void OpenURL(string url) => Console.WriteLine("OpenURL: " + url);
         public static bool isPlaying => true;
-        public static bool isEditor => false;
         public static bool genuine => false;
         public static bool genuineCheckAvailable => true;
-        public static bool isLoadingLevel => false;
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
         public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
@@ -39,7 +37,6 @@ namespace UnityEngine
                 return d;
             }
         }
-        public static string temporaryCachePath => Path.Combine(persistentDataPath, "cache");
         public static SystemLanguage systemLanguage
         {
             get
@@ -54,11 +51,10 @@ namespace UnityEngine
         public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate { get; set; } = -1;
         public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
-        public static int loadedLevel => 0;
         public static AsyncOperation LoadLevelAdditiveAsync(string name)
         {
             var op = new AsyncOperation();
-            Engine.later.Add(() => { Engine.LevelLoader?.Invoke(name); op.done = true; });
+            Engine.later.Add(() => op.done = true);
             return op;
         }
     }
@@ -68,33 +64,23 @@ namespace UnityEngine
         internal bool done;
         public bool isDone => done;
         public float progress => done ? 1 : 0;
-        public int priority { get; set; }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public static class Debug
     {
         public static bool isDebugBuild => true;
         public static void Log(object m) => Console.WriteLine(m ?? "Null");
-        public static void Log(object m, Object context) => Log(m);
         public static void LogWarning(object m) => Console.WriteLine("Warning: " + (m ?? "Null"));
-        public static void LogWarning(object m, Object context) => LogWarning(m);
         public static void LogError(object m) => Console.WriteLine("Error: " + (m ?? "Null"));
-        public static void LogError(object m, Object context) => LogError(m);
         public static void LogException(Exception e) => Console.WriteLine("Exception: " + e);
-        public static void LogException(Exception e, Object context) => LogException(e);
-        public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
-        public static void Break() { }
     }
 
     public static class Random
     {
         static System.Random r = Environment.GetEnvironmentVariable("STANDIN_SEED") is string s && int.TryParse(s, out int n) ? new System.Random(n) : new System.Random();
-        public static int seed { set => r = new System.Random(value); }
         public static int Range(int min, int max) => max <= min ? min : r.Next(min, max);
         public static float Range(float min, float max) => min + (float)r.NextDouble() * (max - min);
         public static float value => (float)r.NextDouble();
-        public static Vector2 insideUnitCircle { get { var a = value * Mathf.PI * 2; var d = Mathf.Sqrt(value); return new Vector2(Mathf.Cos(a) * d, Mathf.Sin(a) * d); } }
     }
 
     public static class PlayerPrefs
@@ -130,15 +116,12 @@ namespace UnityEngine
         public static bool HasKey(string key) => D.ContainsKey(key);
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string def) => D.TryGetValue(key, out var v) && v is string s ? s : def;
-        public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int def) => D.TryGetValue(key, out var v) && v is int i ? i : def;
-        public static float GetFloat(string key) => GetFloat(key, 0);
         public static float GetFloat(string key, float def) => D.TryGetValue(key, out var v) && v is float f ? f : def;
         public static void SetString(string key, string value) { D[key] = value ?? ""; Save(); }
         public static void SetInt(string key, int value) { D[key] = value; Save(); }
         public static void SetFloat(string key, float value) { D[key] = value; Save(); }
         public static void DeleteKey(string key) { D.Remove(key); Save(); }
-        public static void DeleteAll() { D.Clear(); Save(); }
         public static void Save()
         {
             if (d == null) return;
@@ -150,10 +133,7 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         byte[] data;
-        public TextAsset() { data = new byte[0]; }
-        public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text); }
         internal TextAsset(string name, byte[] bytes) { this.name = name; data = bytes; }
-        public byte[] bytes => data;
         public string text => WWW.Text(data);
         public override string ToString() => text;
     }
@@ -161,7 +141,6 @@ namespace UnityEngine
     public static class Resources
     {
         static readonly Dictionary<string, Object> reg = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
-        public static void Register(string path, Object obj) { reg[path] = obj; if (obj is GameObject go) Engine.MakePrefab(go); }
         public static Object Load(string path)
         {
             if (reg.TryGetValue(path, out var o)) return o;
@@ -192,7 +171,6 @@ namespace UnityEngine
         public static int width { get; private set; } = 1280;
         public static int height { get; private set; } = 720;
         public static bool fullScreen { get; set; }
-        public static float dpi => 96;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
         public static Resolution[] resolutions => new[] { (800, 600), (1024, 768), (1280, 720), (1366, 768), (1600, 900), (1920, 1080) }
@@ -207,7 +185,6 @@ namespace UnityEngine
         public static string[] names => new[] { "Low", "Medium", "High" };
         public static int GetQualityLevel() => level;
         public static void SetQualityLevel(int l) => level = Mathf.Clamp(l, 0, names.Length - 1);
-        public static void SetQualityLevel(int l, bool apply) => SetQualityLevel(l);
     }
 
     public enum KeyCode
@@ -227,17 +204,8 @@ namespace UnityEngine
         public static void PressKey(KeyCode k) => next.Add(k);
         internal static void NextFrame() { down.Clear(); down.UnionWith(next); next.Clear(); }
         public static bool GetKeyDown(KeyCode k) => down.Contains(k);
-        public static bool GetKeyUp(KeyCode k) => down.Contains(k);
-        public static bool GetKey(KeyCode k) => down.Contains(k);
-        public static bool anyKeyDown => down.Count > 0;
-        public static bool anyKey => down.Count > 0;
         public static Vector3 acceleration => Vector3.zero;
         public static Vector3 mousePosition { get; set; }
-        public static bool GetMouseButton(int b) => false;
-        public static bool GetMouseButtonDown(int b) => false;
-        public static bool GetMouseButtonUp(int b) => false;
-        public static int touchCount => 0;
-        public static string inputString => "";
     }
 
     [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
@@ -252,8 +220,4 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)] public sealed class ContextMenu : Attribute { public ContextMenu(string name) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class MultilineAttribute : Attribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string t) { } }
 }

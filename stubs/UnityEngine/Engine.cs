@@ -11,7 +11,6 @@ namespace UnityEngine
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction { internal float s; public WaitForSeconds(float seconds) { s = seconds; } }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner; internal string name; internal IEnumerator root;
@@ -24,12 +23,8 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
-        public static float unscaledTime => realtimeSinceStartup;
         public static float realtimeSinceStartup { get; internal set; }
-        public static float timeSinceLevelLoad => time;
-        public static float fixedDeltaTime { get; set; } = Engine.StepTime;
         public static float timeScale { get; set; } = 1;
-        public static int frameCount => Engine.Frame;
     }
 
     public static class Engine
@@ -37,7 +32,6 @@ namespace UnityEngine
         public const float StepTime = 1f / 30f;
         public static int Frame { get; private set; }
         public static bool Paced = Environment.GetEnvironmentVariable("STANDIN_PACE") != "0";
-        public static Action<string> LevelLoader;
         internal static bool quit;
         internal static readonly List<GameObject> roots = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();

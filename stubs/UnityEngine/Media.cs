@@ -7,25 +7,17 @@ using System.Reflection;
 namespace UnityEngine
 {
     public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, Default = 7 }
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
     public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 
     public class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; }
     }
 
     public class Texture2D : Texture
     {
         public Texture2D(int width, int height) { this.width = width; this.height = height; name = ""; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { this.format = format; }
-        public TextureFormat format { get; } = TextureFormat.RGBA32;
         public bool LoadImage(byte[] data)
         {
             if (data == null || data.Length < 24 || data[1] != 'P' || data[2] != 'N' || data[3] != 'G') return false;
@@ -33,7 +25,6 @@ namespace UnityEngine
             height = data[20] << 24 | data[21] << 16 | data[22] << 8 | data[23];
             return true;
         }
-        public void Apply() { }
     }
 
     public class RenderTexture : Texture
@@ -67,25 +58,15 @@ namespace UnityEngine
         public Material(Material source) { shader = source.shader; name = source.name; renderQueue = source.renderQueue; props = new Dictionary<string, object>(source.props); }
         public Shader shader { get; set; }
         public int renderQueue { get; set; } = 3000;
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public Vector2 mainTextureOffset { get; set; }
-        public Vector2 mainTextureScale { get; set; } = Vector2.one;
-        public bool HasProperty(string n) => props.ContainsKey(n);
         public void SetColor(string n, Color c) => props[n] = c;
-        public Color GetColor(string n) => props.TryGetValue(n, out var v) && v is Color c ? c : Color.white;
-        public void SetFloat(string n, float f) => props[n] = f;
-        public float GetFloat(string n) => props.TryGetValue(n, out var v) && v is float f ? f : 0;
-        public void SetVector(string n, Vector4 f) => props[n] = f;
         public void SetTexture(string n, Texture t) => props[n] = t;
         public Texture GetTexture(string n) => props.TryGetValue(n, out var v) ? v as Texture : null;
-        public void CopyPropertiesFromMaterial(Material m) => props = new Dictionary<string, object>(m.props);
     }
 
     public static class Graphics
     {
         public static void Blit(Texture source, RenderTexture dest) { }
-        public static void Blit(Texture source, RenderTexture dest, Material mat) { }
         public static void BlitMultiTap(Texture source, RenderTexture dest, Material mat, params Vector2[] offsets) { }
     }
 
@@ -96,16 +77,11 @@ namespace UnityEngine
         Material shared;
         bool own;
         public bool enabled { get; set; } = true;
-        public Material sharedMaterial { get => shared; set { shared = value; own = false; } }
         public Material material
         {
             get { if (!own && shared != null) { shared = new Material(shared) { name = shared.name + " (Instance)" }; own = true; } return shared; }
             set { shared = value; own = false; }
         }
-        public Material[] materials { get => material == null ? new Material[0] : new[] { material }; set => material = value.FirstOrDefault(); }
-        public Material[] sharedMaterials { get => shared == null ? new Material[0] : new[] { shared }; set => sharedMaterial = value.FirstOrDefault(); }
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
-        public int sortingOrder { get; set; }
     }
     public class MeshRenderer : Renderer { }
     public class ParticleRenderer : Renderer { }
@@ -123,8 +99,6 @@ namespace UnityEngine
     {
         internal static readonly List<Rigidbody> all = new List<Rigidbody>();
         public Rigidbody() { all.Add(this); }
-        public bool isKinematic { get; set; }
-        public bool useGravity { get; set; } = true;
     }
 
     public class BoxCollider : Collider
@@ -188,7 +162,6 @@ namespace UnityEngine
             if (p.a && p.b) { p.a.gameObject.SendMessage(m, p.b, SendMessageOptions.DontRequireReceiver); p.b.gameObject.SendMessage(m, p.a, SendMessageOptions.DontRequireReceiver); }
         }
         public static bool Raycast(Ray ray, out RaycastHit hit) => Raycast(ray, out hit, float.PositiveInfinity, -1);
-        public static bool Raycast(Ray ray, out RaycastHit hit, float distance) => Raycast(ray, out hit, distance, -1);
         public static bool Raycast(Ray ray, out RaycastHit hit, float distance, int layerMask)
         {
             hit = default;
@@ -204,15 +177,11 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.tag == "MainCamera");
-        public static Camera[] allCameras => Object.FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray();
         public float depth { get; set; }
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5;
         public float fieldOfView { get; set; } = 60;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000;
-        public int cullingMask { get; set; } = -1;
-        public Color backgroundColor { get; set; }
         public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
         public RenderTexture targetTexture { get; set; }
         public float pixelWidth => (targetTexture ? targetTexture.width : Screen.width) * rect.width;
@@ -226,16 +195,7 @@ namespace UnityEngine
             var h = Half(v.z);
             return transform.position + transform.rotation * new Vector3((v.x * 2 - 1) * h.x, (v.y * 2 - 1) * h.y, v.z);
         }
-        public Vector3 WorldToViewportPoint(Vector3 p)
-        {
-            var l = Quaternion.Inverse(transform.rotation) * (p - transform.position);
-            var h = Half(l.z);
-            return new Vector3(l.x / h.x * 0.5f + 0.5f, l.y / h.y * 0.5f + 0.5f, l.z);
-        }
         public Vector3 ScreenToViewportPoint(Vector3 p) { var r = pixelRect; return new Vector3((p.x - r.x) / r.width, (p.y - r.y) / r.height, p.z); }
-        public Vector3 ViewportToScreenPoint(Vector3 p) { var r = pixelRect; return new Vector3(p.x * r.width + r.x, p.y * r.height + r.y, p.z); }
-        public Vector3 ScreenToWorldPoint(Vector3 p) => ViewportToWorldPoint(ScreenToViewportPoint(p));
-        public Vector3 WorldToScreenPoint(Vector3 p) => ViewportToScreenPoint(WorldToViewportPoint(p));
         public Ray ViewportPointToRay(Vector3 v)
         {
             var a = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane));
@@ -255,7 +215,6 @@ namespace UnityEngine
     {
         public Keyframe[] keys;
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys.OrderBy(k => k.time).ToArray(); }
-        public int length => keys.Length;
         public float Evaluate(float t)
         {
             if (keys.Length == 0) return 0;
@@ -269,13 +228,10 @@ namespace UnityEngine
             }
             return keys[keys.Length - 1].value;
         }
-        public static AnimationCurve Linear(float t0, float v0, float t1, float v1) { float g = (v1 - v0) / (t1 - t0); return new AnimationCurve(new Keyframe(t0, v0, 0, g), new Keyframe(t1, v1, g, 0)); }
-        public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
     }
 
     public class Gradient
     {
-        public Color Evaluate(float t) => Color.white;
     }
 
     public class AnimationClip : Object
@@ -284,15 +240,12 @@ namespace UnityEngine
         float len;
         public AnimationClip() { name = ""; }
         public float length { get => Math.Max(len, curves.Count == 0 ? 0 : curves.Max(c => c.curve.keys.Length == 0 ? 0 : c.curve.keys[c.curve.keys.Length - 1].time)); set => len = value; }
-        public float frameRate { get; set; } = 60;
         public WrapMode wrapMode { get; set; }
-        public bool legacy { get; set; } = true;
         public void SetCurve(string relativePath, Type type, string propertyName, AnimationCurve curve)
         {
             curves.RemoveAll(c => c.path == relativePath && c.type == type && c.prop == propertyName);
             if (curve != null) curves.Add((relativePath, type, propertyName, curve));
         }
-        public void ClearCurves() => curves.Clear();
         internal void SampleAt(GameObject root, float t)
         {
             foreach (var (path, type, prop, curve) in curves)
@@ -328,8 +281,6 @@ namespace UnityEngine
         public bool enabled { get; set; }
         public float time { get; set; }
         public float speed { get; set; } = 1;
-        public float weight { get; set; } = 1;
-        public int layer { get; set; }
         public WrapMode wrapMode { get; set; }
         public float length => clip.length;
         public float normalizedTime { get => length > 0 ? time / length : 0; set => time = value * length; }
@@ -343,7 +294,6 @@ namespace UnityEngine
         public WrapMode wrapMode { get; set; }
         public AnimationState this[string name] => states.FirstOrDefault(s => s.name == name) ?? (clip != null && clip.name == name ? Add(clip, name) : null);
         public IEnumerator GetEnumerator() => states.ToArray().GetEnumerator();
-        public int GetClipCount() => states.Count;
         public AnimationClip GetClip(string name) => this[name]?.clip;
         public void AddClip(AnimationClip c, string name) { RemoveClip(name); Add(c, name); }
         AnimationState Add(AnimationClip c, string name) { var s = new AnimationState { owner = this, name = name, clip = c, wrapMode = c.wrapMode }; states.Add(s); return s; }
@@ -360,7 +310,6 @@ namespace UnityEngine
             return true;
         }
         public bool Blend(string name) { var s = this[name]; if (s == null || !gameObject.activeInHierarchy) return false; Start(s); return true; }
-        public bool CrossFade(string name) => Play(name);
         void Start(AnimationState s) { s.enabled = true; if (!Engine.tickers.Contains(this)) Engine.tickers.Add(this); }
         public void Rewind() { foreach (var s in states) s.time = 0; }
         public void Rewind(string name) { var s = this[name]; if (s != null) s.time = 0; }

@@ -14,13 +14,11 @@ namespace UnityEngine
         public bool isReadyToPlay => true;
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
             new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream) => Create(name, lengthSamples, channels, frequency, stream);
     }
 
     public static class AudioListener
     {
         public static float volume { get; set; } = 1;
-        public static bool pause { get; set; }
     }
 
     public class AudioSource : Behaviour
@@ -31,10 +29,7 @@ namespace UnityEngine
         public float volume { get; set; } = 1;
         public float pitch { get; set; } = 1;
         public bool loop { get; set; }
-        public bool mute { get; set; }
         public bool playOnAwake { get; set; } = true;
-        public bool ignoreListenerVolume { get; set; }
-        public int priority { get; set; } = 128;
         static float Now => Time.realtimeSinceStartup;
         float Len => clip != null ? clip.length / Math.Max(Math.Abs(pitch), 1e-3f) : 0;
         public bool isPlaying
@@ -55,9 +50,6 @@ namespace UnityEngine
             if (clip == null || !enabled || !gameObject.activeInHierarchy) return;
             start = Now - (playing ? 0 : paused / pitch); paused = 0; playing = true;
         }
-        public void Play(ulong delay) => Play();
-        public void PlayOneShot(AudioClip c) => PlayOneShot(c, 1);
-        public void PlayOneShot(AudioClip c, float volumeScale) { if (c != null && enabled && gameObject.activeInHierarchy) oneShotUntil = Math.Max(oneShotUntil, Now + c.length); }
         public void Pause() { if (isPlaying && playing) { paused = time; playing = false; } }
         public void Stop() { playing = false; paused = 0; oneShotUntil = 0; }
         internal override void Live(bool on) { if (!on) Stop(); else if (enabled && playOnAwake) Play(); }
@@ -70,26 +62,13 @@ namespace UnityEngine
         float start;
         public float startSize { get; set; } = 1;
         public Color startColor { get; set; } = Color.white;
-        public float startLifetime { get; set; } = 5;
-        public float startSpeed { get; set; } = 5;
-        public float duration { get; set; } = 5;
-        public float emissionRate { get; set; } = 10;
-        public bool loop { get; set; } = true;
         public bool playOnAwake { get; set; } = true;
         public bool enableEmission { get => emitting; set => emitting = value; }
-        public float time => playing ? Time.time - start : 0;
-        public bool isPlaying { get { if (playing && !loop && time > duration + startLifetime) playing = false; return playing; } }
-        public bool isStopped => !isPlaying;
-        public int particleCount => isPlaying && emitting ? (int)Math.Min(emissionRate * Math.Min(time, startLifetime), emissionRate * startLifetime) : 0;
         ParticleSystem[] Tree(bool kids) => kids ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
         public void Play() => Play(true);
         public void Play(bool withChildren) { foreach (var p in Tree(withChildren)) if (!p.playing) { p.playing = true; p.start = Time.time; } }
-        public void Stop() => Stop(true);
-        public void Stop(bool withChildren) { foreach (var p in Tree(withChildren)) p.playing = false; }
-        public void Pause() => Stop();
         public void Clear() => Clear(true);
         public void Clear(bool withChildren) { foreach (var p in Tree(withChildren)) p.start = Time.time; }
-        public void Simulate(float t) { playing = true; start = Time.time - t; }
         internal override void Live(bool on) { if (!on) playing = false; else if (playOnAwake) Play(false); }
     }
 
@@ -106,7 +85,6 @@ namespace UnityEngine
     public class ParticleEmitter : Component
     {
         Particle[] ps = new Particle[0];
-        public bool enabled { get; set; } = true;
         public bool emit { get; set; } = true;
         public float minSize { get; set; } = 0.1f;
         public float maxSize { get; set; } = 0.1f;
@@ -115,8 +93,6 @@ namespace UnityEngine
         public float minEmission { get; set; } = 50;
         public float maxEmission { get; set; } = 50;
         public Particle[] particles { get => (Particle[])ps.Clone(); set => ps = (Particle[])value.Clone(); }
-        public int particleCount => ps.Length;
-        public void ClearParticles() => ps = new Particle[0];
         public void Emit() => Emit((int)Random.Range(minEmission, maxEmission));
         public void Emit(int count) => ps = ps.Concat(Enumerable.Range(0, count).Select(_ => New())).ToArray();
         Particle New() { float e = Random.Range(minEnergy, maxEnergy); return new Particle { position = transform.position, size = Random.Range(minSize, maxSize), energy = e, startEnergy = e, color = Color.white }; }

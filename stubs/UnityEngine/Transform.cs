@@ -18,24 +18,13 @@ namespace UnityEngine
         public Quaternion rotation { get => p != null ? p.rotation * lr : lr; set => lr = p != null ? Quaternion.Inverse(p.rotation) * value : value; }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => p != null ? Vector3.Scale(p.lossyScale, ls) : ls;
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
         public Vector3 forward => rotation * Vector3.forward;
         public Matrix4x4 localToWorldMatrix => p != null ? p.localToWorldMatrix * Matrix4x4.TRS(lp, lr, ls) : Matrix4x4.TRS(lp, lr, ls);
         public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
         public Vector3 TransformPoint(Vector3 v) => localToWorldMatrix.MultiplyPoint3x4(v);
         public Vector3 InverseTransformPoint(Vector3 v) => worldToLocalMatrix.MultiplyPoint3x4(v);
-        public Vector3 TransformDirection(Vector3 v) => rotation * v;
-        public Vector3 InverseTransformDirection(Vector3 v) => Quaternion.Inverse(rotation) * v;
-        public Vector3 TransformVector(Vector3 v) => localToWorldMatrix.MultiplyVector(v);
-        public Vector3 InverseTransformVector(Vector3 v) => worldToLocalMatrix.MultiplyVector(v);
-        public void Translate(Vector3 v) => position += TransformDirection(v);
-        public void Rotate(Vector3 euler) => lr = lr * Quaternion.Euler(euler);
         public void LookAt(Vector3 target, Vector3 worldUp) { var d = target - position; if (d.sqrMagnitude > 0) rotation = Quaternion.LookRotation(d, worldUp); }
-        public void LookAt(Vector3 target) => LookAt(target, Vector3.up);
-        public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
         public Transform parent { get => p; set => SetParent(value, true); }
-        public void SetParent(Transform parent) => SetParent(parent, true);
         public void SetParent(Transform parent, bool worldPositionStays)
         {
             if (parent == p) return;
@@ -57,11 +46,7 @@ namespace UnityEngine
         public Transform root { get { var t = this; while (t.p != null) t = t.p; return t; } }
         public int childCount => kids.Count;
         public Transform GetChild(int i) => kids[i];
-        public int GetSiblingIndex() => p != null ? p.kids.IndexOf(this) : Engine.roots.IndexOf(gameObject);
         public void SetAsLastSibling() { if (p != null) { p.kids.Remove(this); p.kids.Add(this); } }
-        public void SetAsFirstSibling() { if (p != null) { p.kids.Remove(this); p.kids.Insert(0, this); } }
-        public bool IsChildOf(Transform t) { for (var x = this; x != null; x = x.p) if (x == (object)t) return true; return false; }
-        public void DetachChildren() { foreach (var k in kids.ToArray()) k.parent = null; }
         public Transform Find(string path)
         {
             var t = this;

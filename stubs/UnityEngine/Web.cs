@@ -29,8 +29,6 @@ namespace UnityEngine
         internal static string Text(byte[] b) => b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? Encoding.UTF8.GetString(b, 3, b.Length - 3) : Encoding.UTF8.GetString(b);
         public Texture2D texture { get { var t = new Texture2D(8, 8) { name = Path.GetFileNameWithoutExtension(url) }; t.LoadImage(data); return t; } }
         public AssetBundle assetBundle => data != null ? new AssetBundle { name = Path.GetFileName(url), bytes = data } : null;
-        public AudioClip GetAudioClip(bool threeD) => GetAudioClip(threeD, false, AudioType.UNKNOWN);
-        public AudioClip GetAudioClip(bool threeD, bool stream) => GetAudioClip(threeD, stream, AudioType.UNKNOWN);
         public AudioClip GetAudioClip(bool threeD, bool stream, AudioType type)
         {
             if (data == null) return null;
@@ -66,14 +64,11 @@ namespace UnityEngine
         public static bool ready => true;
         public static long spaceFree => 4L << 30;
         public static bool MarkAsUsed(string url, int version) => WWW.IsCached(url, version);
-        public static bool CleanCache() => true;
     }
 
     public class AssetBundle : Object
     {
         internal byte[] bytes;
-        public Object mainAsset => null;
-        public Object Load(string name) => null;
         public void Unload(bool unloadAllLoadedObjects) => dead = true;
     }
 }
