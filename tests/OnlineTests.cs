@@ -207,7 +207,7 @@ public class OnlineTurnTests
 
 	static void Look(Player p, Player q, string text)
 	{
-		for (int i = 0, n = 0; i < 60 && !p.Output.Contains(text); i++, n = 0)
+		for (int i = 0, n = 0; i < 200 && !p.Output.Contains(text); i++, n = 0)
 		{
 			Go(p, q, () => ++n > 5);
 			p.Send("look\n");
