@@ -93,14 +93,14 @@ public class PlayTests
 		Assert.Contains("CardView/Scroll/Items/GFC_1/Title: Purse", looks[3]);
 	}
 
-	// J14: fast travel pays its path's gold (Carreras, 1); a place the hero can't pay for (Dillingen, 2) is refused. The hero ends away from the quest: the run is stopped.
+	// J14: fast travel pays its path's gold (Carreras, 1); a place the hero can't pay for (Ebbing, 2) is refused. The hero ends away from the quest: the run is stopped.
 	[Fact]
 	public void FastTravelPaysGoldAndRefusesWhatTheHeroCantPay()
 	{
 		string o;
-		try { o = GameProcess.Run(Start + "click Items/QCC_1\nwait 2\nclick FastMove\nwait 1\nclick Dillingen\nclick Confirm\nclick Carreras\nclick Confirm\nwait 8\nlook\n", timeoutSeconds: 15); }
+		try { o = GameProcess.Run(Start + "click Items/QCC_1\nwait 2\nclick FastMove\nwait 1\nclick Ebbing\nclick Confirm\nclick Carreras\nclick Confirm\nwait 8\nlook\n", timeoutSeconds: 15); }
 		catch (System.TimeoutException e) { o = e.Message; }
-		Assert.Contains("Dillingen\nnothing to click: Confirm\nclicked Regions/Mahakam/Carreras\nclicked Game Root/MapSelectionInfo/MoveInfo(Clone)/Confirm", o);
+		Assert.Contains("Ebbing\nnothing to click: Confirm\nclicked Regions/Mahakam/Carreras\nclicked Game Root/MapSelectionInfo/MoveInfo(Clone)/Confirm", o);
 		Assert.Contains("Hand/goldLabel: 0", o);
 		Assert.Contains("Content: Fast travel draws a foul fate card.", o);
 	}

@@ -5,11 +5,11 @@ using UnityEngine;
 
 static partial class Scene
 {
-    // Regions on a 3x2 grid (x, y), each with three locations in a line: the first, which heals, in the middle.
+    // Regions on a 3x2 grid (x, y), each with three locations; the first location of a region heals.
     const string Map = "Cintra 0 0 Attre Brugge Sodden;DuenCanell 1 0 Brokilon Verden Ebbing;Wyzima 2 0 Vizima Maribor Ellander;"
         + "DolBlathana 0 1 Lyria Aedirn Vengerberg;Tretogor 1 1 Novigrad Oxenfurt Tretogor;Mahakam 2 1 Carreras Dillingen Tyr";
-    // Paths between regions: from location, to location, gold cost.
-    const string Roads = "Brugge Brokilon 0;Verden Vizima 2;Sodden Lyria 1;Ebbing Novigrad 0;Ellander Carreras 1;Aedirn Novigrad 0;Oxenfurt Carreras 0;Vizima Brokilon 0;Maribor Dillingen 2";
+    // Paths between regions: from location, to location, gold cost. Each region has a free one, so fast travel always has somewhere to go.
+    const string Roads = "Brugge Brokilon 0;Verden Vizima 2;Sodden Lyria 1;Ebbing Novigrad 0;Ellander Carreras 1;Aedirn Novigrad 0;Oxenfurt Carreras 0;Ellander Tyr 0";
     static readonly Dictionary<string, Location> places = new Dictionary<string, Location>();
 
     static void Board()
@@ -52,7 +52,7 @@ static partial class Scene
                 nodes[l] = graph.AddNode(l.transform.position);
             }
             r.locations = locs.ToArray();
-            for (int i = 1; i < locs.Count; i++) Path(paths, locs[0], locs[i], 0);
+            for (int i = 0; i < locs.Count; i++) Path(paths, locs[i], locs[(i + 1) % locs.Count], 0);
         }
         foreach (var row in Roads.Split(';'))
         {
