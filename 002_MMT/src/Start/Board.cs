@@ -9,7 +9,7 @@ static partial class Scene
     const string Map = "Cintra 0 0 Attre Brugge Sodden;DuenCanell 1 0 Brokilon Verden Ebbing;Wyzima 2 0 Vizima Maribor Ellander;"
         + "DolBlathana 0 1 Lyria Aedirn Vengerberg;Tretogor 1 1 Novigrad Oxenfurt Tretogor;Mahakam 2 1 Carreras Dillingen Tyr";
     // Paths between regions: from location, to location, gold cost. Each region has a free one, so fast travel always has somewhere to go.
-    const string Roads = "Brugge Brokilon 0;Verden Vizima 2;Sodden Lyria 1;Ebbing Novigrad 0;Ellander Carreras 1;Aedirn Novigrad 0;Oxenfurt Carreras 0;Ellander Tyr 0";
+    const string Roads = "Brugge Brokilon 0;Verden Vizima 2;Sodden Lyria 1;Ebbing Novigrad 0;Ellander Carreras 1;Aedirn Novigrad 0;Oxenfurt Carreras 0;Ellander Tyr 0;Aedirn Oxenfurt 0";
     static readonly Dictionary<string, Location> places = new Dictionary<string, Location>();
 
     static void Board()
