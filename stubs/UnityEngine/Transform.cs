@@ -46,7 +46,6 @@ namespace UnityEngine
         public Transform root { get { var t = this; while (t.p != null) t = t.p; return t; } }
         public int childCount => kids.Count;
         public Transform GetChild(int i) => kids[i];
-        public void SetAsLastSibling() { if (p != null) { p.kids.Remove(this); p.kids.Add(this); } }
         public Transform Find(string path)
         {
             var t = this;

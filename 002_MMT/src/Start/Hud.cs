@@ -247,18 +247,16 @@ static partial class Scene
         return c;
     }
 
-    // NGUI draws only what lies within a clipping panel: a carousel panel shows the elements inside its clip region, and
-    // keeps them in the hierarchy in the order they stand, so that look reads them in turn order.
+    // NGUI draws only what lies within a clipping panel: a carousel panel shows the elements inside its clip region.
     class CaruselView : MonoBehaviour
     {
         void LateUpdate()
         {
             var clip = GetComponent<UIPanel>().baseClipRegion;
-            foreach (var e in GetComponent<PlayerCaruselController>().elements.OrderBy(x => x.transform.localPosition.x + x.transform.localPosition.y))
+            foreach (var e in GetComponent<PlayerCaruselController>().elements)
             {
                 var p = e.transform.localPosition;
                 e.GetComponent<UIWidget>().alpha = Mathf.Abs(p.x - clip.x) <= clip.z / 2 && Mathf.Abs(p.y - clip.y) <= clip.w / 2 ? 1 : 0;
-                e.transform.SetAsLastSibling();
             }
         }
     }
