@@ -27,7 +27,7 @@ public class HeroTests
 	{
 		var o = Play("Triss Dandelion", "click Items/QMC_2\nwait 2\n" + Move("Novigrad") + string.Format(Develop, "XPTC_6") + EndTurn
 			+ "click Items/QDC_3\nwait 2\n" + Special.Replace("look\n", "") + Move("Carreras") + "click HudMessage(Clone)/Button\nclick Items/BFC_35\nwait 3\nclick Confirmation/Confirm\nwait 3\n"
-			+ "click Submit/Submit\nwait 2\nclick Actions/Investigation\nwait 1\nclick Investigation/place/Confirm\nwait 3\nclick HudMessage(Clone)/Button\nwait 8\nlook\n");
+			+ "click Submit/Submit\nwait 2\nclick Actions/Investigation\nwait 1\nclick Investigation/place/Confirm\nwait 3\nclick HudMessage(Clone)/Button\nwait 8\nlook\nclick GameMenu\nclick Exit\nwait 3\nclick Quit\n");
 		Assert.Contains("clicked Game Root/CardView/Scroll/Items/QDC_3", o);
 		Assert.Contains("HUD/Panel/Turn: 2", o);
 		Assert.Contains("Hand/avatart/avatarName: Triss", o);

@@ -61,9 +61,7 @@ public abstract class PlayerCaruselElement : MonoBehaviour {
     }
 
     private void UpdateSupportQuest() {
-        // A quest whose card has no support quest (no short resource) shows none.
-        bool hasActiveQuest = (character.inventoryQuset.GetModel() != null) && (character.inventoryQuset.GetModel().GetCount() > 0)
-            && (character.inventoryQuset.GetModel().GetTop() as Quest).supportQuest.shortResource != null;
+        bool hasActiveQuest = (character.inventoryQuset.GetModel() != null) && (character.inventoryQuset.GetModel().GetCount() > 0);
         bool show = false;
         if (hasActiveQuest) {
             Quest quest = character.inventoryQuset.GetModel().GetTop() as Quest;
