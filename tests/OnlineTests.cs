@@ -229,13 +229,13 @@ public class OnlineTurnTests
 		a.Send("click DiceController\n");
 		b.Send("click DiceController\n");
 		int n = 0;
-		Go(a, b, () => a.Output.Contains("OnVote() ") && b.Output.Contains("OnVote() ") && ++n > 10);
+		Go(a, b, () => Regex.IsMatch(a.Output, @"OnVote\(\) [MS]") && Regex.IsMatch(b.Output, @"OnVote\(\) [MS]") && ++n > 10);
 		if (a.Output.Contains("OnVote() SLAVE")) (a, b) = (b, a);
 		a.Send("click Hero/Triss\nclick Confirm\n");
 		b.Send("click Hero/Geralt\nclick Confirm\n");
 		Go(a, b, () => a.Output.Contains("OnGameStart") && b.Output.Contains("OnGameStart"));
 		a.Send("wait 6\nlook\n");
-		Look(a, b, "Select a quest");
+		Look(a, b, "Scroll/Items/Q"); // the quests offered, listed below the "Select a quest" message
 		if (!idle) a.Send("click Items/" + Regex.Match(a.Output, @"Items/(Q\w+)/Title").Groups[1].Value + "\nwait 2\nclick Move\nwait 1\nclick Novigrad\n");
 		return (a, b);
 	}
@@ -248,7 +248,8 @@ public class OnlineTurnTests
 		using (p) using (q)
 		{
 			p.Send("wait 1\nclick Confirm\nwait 5\nclick Investigation\nwait 2\nclick Magic\nwait 3\nlook\n");
-			Look(p, q, "Choose a card");
+			Look(p, q, "Scroll/Items/TMC_"); // the cards offered, listed below the "Choose a card" message
+			Assert.Contains("Choose a card", p.Output);
 			var card = Regex.Match(p.Output, @"Items/(TMC_\d)/Title: (.+)").Groups;
 			p.Send("click Items/" + card[1] + "\nwait 3\n");
 			Look(q, p, "Drew from Magic investigation: " + card[2]);
