@@ -243,6 +243,7 @@ namespace Galaxy
 		{
 			IntPtr keyPTR = Marshal.StringToHGlobalAnsi(key);
 			IntPtr resultPTR = MatchmakingGetLobbyData(lobbyId, keyPTR);
+			Marshal.FreeHGlobal(keyPTR);
 			// Marshal.PtrToStringAnsi returns null for a zero pointer, so callers get null rather
 			// than an empty string when the plugin returns no pointer.
 			return Marshal.PtrToStringAnsi(resultPTR);
@@ -260,7 +261,10 @@ namespace Galaxy
 			Util.Debug.Log("Galaxy.Matchmaking.SetLobbyData key: " + key + " value:" + value);
 			IntPtr keyPTR = Marshal.StringToHGlobalAnsi(key);
 			IntPtr valuePTR = Marshal.StringToHGlobalAnsi(value);
-			return MatchmakingSetLobbyData(lobbyId, keyPTR, valuePTR);
+			bool result = MatchmakingSetLobbyData(lobbyId, keyPTR, valuePTR);
+			Marshal.FreeHGlobal(keyPTR);
+			Marshal.FreeHGlobal(valuePTR);
+			return result;
 		}
 
 		/// <summary>
@@ -316,6 +320,7 @@ namespace Galaxy
 		{
 			IntPtr keyPTR = Marshal.StringToHGlobalAnsi(key);
 			IntPtr resultPTR = MatchmakingGetLobbyMemberData(lobbyId, memberId, keyPTR);
+			Marshal.FreeHGlobal(keyPTR);
 			// As with GetLobbyData, a zero pointer from the plugin becomes null here.
 			return Marshal.PtrToStringAnsi(resultPTR);
 		}
@@ -333,6 +338,8 @@ namespace Galaxy
 			IntPtr valuePTR = Marshal.StringToHGlobalAnsi(value);
 
 			MatchmakingSetLobbyMemberData(lobbyId, keyPTR, valuePTR);
+			Marshal.FreeHGlobal(keyPTR);
+			Marshal.FreeHGlobal(valuePTR);
 		}
 
 		/// <summary>
@@ -684,25 +691,31 @@ namespace Galaxy
 		public static int GetStatInt(string name, ulong userID)
 		{
 			IntPtr namePTR = Marshal.StringToHGlobalAnsi(name);
-			return StatsGetStatInt(namePTR, userID);
+			int result = StatsGetStatInt(namePTR, userID);
+			Marshal.FreeHGlobal(namePTR);
+			return result;
 		}
 
 		public static float GetStatFloat(string name, ulong userID)
 		{
 			IntPtr namePTR = Marshal.StringToHGlobalAnsi(name);
-			return StatsGetStatFloat(namePTR, userID);
+			float result = StatsGetStatFloat(namePTR, userID);
+			Marshal.FreeHGlobal(namePTR);
+			return result;
 		}
 
 		public static void SetStatInt(string name, int value)
 		{
 			IntPtr namePTR = Marshal.StringToHGlobalAnsi(name);
 			StatsSetStatInt(namePTR, value);
+			Marshal.FreeHGlobal(namePTR);
 		}
 
 		public static void SetStatFloat(string name, float value)
 		{
 			IntPtr namePTR = Marshal.StringToHGlobalAnsi(name);
 			StatsSetStatFloat(namePTR, value);
+			Marshal.FreeHGlobal(namePTR);
 		}
 
 		/// <summary>
@@ -725,6 +738,7 @@ namespace Galaxy
 		{
 			IntPtr namePTR = Marshal.StringToHGlobalAnsi(name);
 			StatsGetAchievement(namePTR, ref unlocked, ref unlockTime, userID);
+			Marshal.FreeHGlobal(namePTR);
 		}
 
 		/// <summary>
@@ -773,6 +787,7 @@ namespace Galaxy
 		{
 			IntPtr namePTR = Marshal.StringToHGlobalAnsi(name);
 			IntPtr resultPTR = StatsGetAchievementDisplayName(namePTR);
+			Marshal.FreeHGlobal(namePTR);
 			return Marshal.PtrToStringAnsi(resultPTR);
 		}
 
