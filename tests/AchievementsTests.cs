@@ -52,10 +52,15 @@ public class AchievementsTests
 		foreach (var (row, rank, name, score) in new[] { ("List/Grid/Item-000", "#1", "ciri", "30"), ("List/Grid/Item-001", "#2", User, "8"), ("Mine", "#2", User, "8") })
 			Assert.Contains($"{Lead}{row}/Rank: {rank}\n{Lead}{row}/Avatar [texture blank-184]\n{Lead}{row}/Name: {name}\n{Lead}{row}/Score: {score}\n", o);
 		// With the service out of reach, the last profile's encrypted prefs still hold it.
-		Directory.Delete(Path.Combine(data, "lobbies"), true);
+		Directory.Move(Path.Combine(data, "lobbies"), Path.Combine(data, "away"));
 		File.WriteAllText(Path.Combine(data, "lobbies"), "");
 		o = GameProcess.Run("click Achievements\nwait 2\nlook\nclick Back\nwait 1\nclick Quit\n", data);
 		Assert.Contains("SignIn : onFailure", o);
 		Assert.Contains("Menu/Achievements(Clone)/Header: Unlocked 1 of 37", o);
+		// With the service back, another user who signs in starts from his own profile, not the last one's.
+		File.Delete(Path.Combine(data, "lobbies"));
+		Directory.Move(Path.Combine(data, "away"), Path.Combine(data, "lobbies"));
+		o = GameProcess.Run("click Achievements\nwait 2\nlook\nclick Back\nwait 1\nclick Quit\n", data, user: User + "-other");
+		Assert.Contains("Menu/Achievements(Clone)/Header: Unlocked 0 of 37", o);
 	}
 }

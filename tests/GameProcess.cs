@@ -13,8 +13,8 @@ public static class GameProcess
 	}
 
 	// Runs the game with these console lines; returns all it printed. Each run gets its own data folder
-	// unless one is given.
-	public static string Run(string lines, string data = null, int timeoutSeconds = 300, string seed = "1")
+	// unless one is given, and the online service's stand-in signs in this machine's user unless one is given.
+	public static string Run(string lines, string data = null, int timeoutSeconds = 300, string seed = "1", string user = null)
 	{
 		var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Program.dll"))
 		{
@@ -25,6 +25,7 @@ public static class GameProcess
 		start.Environment["STANDIN_DATA"] = data ?? NewDataFolder();
 		start.Environment["STANDIN_SEED"] = seed;
 		start.Environment["STANDIN_LOBBIES"] = Path.Combine(start.Environment["STANDIN_DATA"], "lobbies");
+		if (user != null) start.Environment["STANDIN_USER"] = user;
 		using var process = Process.Start(start);
 		var output = process.StandardOutput.ReadToEndAsync();
 		var errors = process.StandardError.ReadToEndAsync();

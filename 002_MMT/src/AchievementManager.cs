@@ -221,6 +221,9 @@ public class AchievementManager : MonoBehaviour
 
 	private void LoadAchievements(string profile)
 	{
+		foreach(Achievement ach in achievements)
+			ach.isUnlocked = false;
+
 		string unlockedString = SecurePlayerPrefs.GetString("achievements_" + profile, garbage);
 		if(!string.IsNullOrEmpty(unlockedString))
 		{
