@@ -95,8 +95,8 @@ public static class AnimationExtensions
     /// </summary>
     public static void Reset(this Animation animation, string animName, bool reverse)
     {
-        animation.Rewind();
-        animation.Play();
+        animation.Rewind(animName);
+        animation.Play(animName);
         if (reverse)
         {
             // normalizedTime 1 is the end of the clip.
