@@ -211,6 +211,17 @@ public class BoardOverlay : MonoBehaviour
 	private void OnDestroy()
 	{
 		toggle = false;
+		if (rt != null)
+		{
+			rt.Release();
+			Destroy(rt);
+			rt = null;
+		}
+		if (blurMaterial != null)
+		{
+			Destroy(blurMaterial);
+			blurMaterial = null;
+		}
 	}
 
 	private void applayEfects()
