@@ -12,6 +12,7 @@ public class ButtonScrollList : MonoBehaviour
     /// Static, so the last selection is shared by every list instance.
     /// </summary>
     public static ScrollDropDownItem current;
+    private ScrollDropDownItem mCurrent;
     public List<ScrollDropDownItem> mButtonList;
     public UILabel label;
     private bool isOpen;
@@ -41,7 +42,8 @@ public class ButtonScrollList : MonoBehaviour
     private void OnItemClick(ScrollDropDownItem item)
     {
         current = item;
-        SetLabel(current.labelText);
+        mCurrent = item;
+        SetLabel(mCurrent.labelText);
         if (onSelect != null)
         {
             onSelect();
@@ -112,7 +114,7 @@ public class ButtonScrollList : MonoBehaviour
 
     public string value
     {
-        get { return current.value; }
+        get { return mCurrent.value; }
         // With no item holding this value, Find returns null and OnItemClick will fail reading its
         // label.
         set { OnItemClick(mButtonList.Find(obj => obj.value == value)); }
