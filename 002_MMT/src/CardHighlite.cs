@@ -26,7 +26,7 @@ public class CardHighlite : MonoBehaviour {
 	
 	/// <summary>
 	/// Base sizes are stored in the order stars, then min and max for each layer. UpdateSize reads
-	/// fixed indexes 0 to 6, so this only lines up when every effect is assigned.
+	/// fixed indexes 0 to 6, so an unassigned effect still fills its slots with zero placeholders.
 	/// </summary>
 	List<float> particleSizes = new List<float>();
 	
@@ -116,11 +116,20 @@ public class CardHighlite : MonoBehaviour {
 		{
 			particleSizes.Add(stars.startSize);
 		}
+		else
+		{
+			particleSizes.Add(0f);
+		}
 		
 		if(emiterLayer1!=null)
 		{
 			particleSizes.Add(emiterLayer1.minSize);
 			particleSizes.Add(emiterLayer1.maxSize);
+		}
+		else
+		{
+			particleSizes.Add(0f);
+			particleSizes.Add(0f);
 		}
 		
 		if(emiterLayer2!=null)
@@ -128,11 +137,21 @@ public class CardHighlite : MonoBehaviour {
 			particleSizes.Add(emiterLayer2.minSize);
 			particleSizes.Add(emiterLayer2.maxSize);
 		}
+		else
+		{
+			particleSizes.Add(0f);
+			particleSizes.Add(0f);
+		}
 		
 		if(emiterLayer3!=null)
 		{
 			particleSizes.Add(emiterLayer3.minSize);
 			particleSizes.Add(emiterLayer3.maxSize);
+		}
+		else
+		{
+			particleSizes.Add(0f);
+			particleSizes.Add(0f);
 		}
 	}
 		
