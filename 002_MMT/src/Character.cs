@@ -374,6 +374,7 @@ public abstract class Character : MonoBehaviour, ICharacterModel {
         isBreakSpecialAction = false;
         isGoodFateCardBlock = false;
 
+        isBeforeMainQuestCompleted = false;
         isMainQuestCompleted = false;
         isSideQuestCompleted = false;
         isSupportQuestCompleted = false;
