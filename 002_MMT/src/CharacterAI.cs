@@ -1562,7 +1562,7 @@ public abstract class CharacterAI : MonoBehaviour
         }
 
         // Heals the kind whose top slot has the higher priority. Ties go to poison.
-        if (woundList.Count > 0 && (poisonedList.Count == 0 || getActionPrioryty(woundList[0]) > getActionPrioryty(poisonedList[0])))
+        if (woundList.Count > 0 && amountRegularWounds > 0 && (poisonedList.Count == 0 || amountSevereWounds == 0 || getActionPrioryty(woundList[0]) > getActionPrioryty(poisonedList[0])))
         {
             return heal(amountRegularWounds, woundList);
         }
@@ -2326,12 +2326,12 @@ public abstract class CharacterAI : MonoBehaviour
         {
             if (optional)
             {
-                if (attackCondition.resultAbove - swordsToReroll > 0)
+                if (attackCondition != null && attackCondition.resultAbove - swordsToReroll > 0)
                 {
                     item = reRollOptions.Find(obj => obj.ds.matchWith(new SwordDiceSide(DiceController.Mode.NONE), true));
                     swordsToReroll++;
                 }
-                else if (defenseCondition.resultAbove - shieldsToReroll > 0)
+                else if (defenseCondition != null && defenseCondition.resultAbove - shieldsToReroll > 0)
                 {
                     item = reRollOptions.Find(obj => obj.ds.matchWith(new ShieldDiceSide(DiceController.Mode.NONE), true));
                     shieldsToReroll++;
@@ -2461,6 +2461,7 @@ public abstract class CharacterAI : MonoBehaviour
         }
         else
         {
+            notAssignedToReRoll.Clear();
             onReRollResult(currentRollResult);
         }
     }
@@ -2730,7 +2731,7 @@ public abstract class CharacterAI : MonoBehaviour
             // quest can still be completed this turn.
             if (!isGoalValid && GameStateController.Get.gameOver && !character.questGoalComplete)
             {
-                var shouldCompeteCurrent = main.matchResources
+                var shouldCompeteCurrent = main != null && main.matchResources
                     && !character.characterActions.isMoveUsed() && isRechableCurrentGoalLocation(main);
 
                 return !shouldCompeteCurrent;
