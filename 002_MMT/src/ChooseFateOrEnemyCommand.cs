@@ -41,7 +41,7 @@ internal class ChooseFateOrEnemyCommand : ModedCommand {
 
 	/// <summary>
 	/// Both options are built before choosing, and each one continues to the same next. With
-	/// neither, it returns null rather than next.
+	/// neither, it returns next.
 	/// </summary>
 	public Command execute(bool isInteractive) {
 		Command enemy = getEnemyCommand();
@@ -73,7 +73,7 @@ internal class ChooseFateOrEnemyCommand : ModedCommand {
 		} 
 		else 
 		{
-			next = null;
+			return next;
 		}
 
 		return next;	
