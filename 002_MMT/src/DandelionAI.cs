@@ -172,14 +172,14 @@ public class DandelionAI : CharacterAI
                 bool moveToSaveRegion = runAway && (!actions.actionMove || !(RegionThreat.getRank(character) > getSafestRechableRegionLvl()));
                 if ((actions.actionDevelopment && !notHealOnCurrentResionGoal &&
                     (!isRush && (character.lastBattleLost || !InvenotoryCards.hasBattleXP(Card.Type.Friend, character))))
-                    || (isRush && character.lastBattleLost && !InvenotoryCards.hasBattleXP(Card.Type.Friend, character) && moveToSaveRegion != false))
+                    || (actions.actionDevelopment && isRush && character.lastBattleLost && !InvenotoryCards.hasBattleXP(Card.Type.Friend, character) && moveToSaveRegion != false))
                         return executeAction(HandController.Get.developmentActionSwitch);
 
                 bool hasGoldGoal = goalDispatcher.isGoalMatching(goal => goal.isGold && !goal.matchResources);
                 if ((actions.actionSpecial && !notHealOnCurrentResionGoal &&
                     ((!isRush && ((character.gold == 0 && shouldBribe() || hasGoldGoal) && (!runAway || moveToSaveRegion))) ||
                     (!actions.actionMove && character.gold < 6)))
-                    || (isRush && moveToSaveRegion != false))
+                    || (actions.actionSpecial && isRush && moveToSaveRegion != false))
                     return executeAction(HandController.Get.specialActionSwitch, new CommandDelegateCommand(cmd => BribePhase(false)));
 
                 // Investigation needs more than 5 gold, a goal that is not of gold type, and no
