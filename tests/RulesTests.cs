@@ -46,6 +46,9 @@ public class RulesTests
 		Assert.True(DiceSidesSet.matchDiceSides(Set(true, new SwordDiceSide(), new SwordDiceSide()), Set(true, new DoubleSwordDiceSide(), new SwordDiceSide())));
 		Assert.Equal(3, DiceSidesSet.resultMatch);
 		Assert.Equal(1, DiceSidesSet.resultAbove);
+		// A composite face that meets a requirement is used with its parts: a double shield and a shield meet a double shield and a shield, none above.
+		Assert.True(DiceSidesSet.matchDiceSides(Set(true, new DoubleShieldDiceSide(), new ShieldDiceSide()), Set(true, new DoubleShieldDiceSide(), new ShieldDiceSide())));
+		Assert.Equal(0, DiceSidesSet.resultAbove);
 		// An OR set is met by any one of its faces.
 		Assert.True(DiceSidesSet.matchDiceSides(Set(false, new SignDiceSide(), new DodgeDiceSide()), Set(true, new DodgeDiceSide())));
 	}

@@ -26,7 +26,7 @@ public abstract class GenericDiceSide
         // Exact class match only, so a DoubleShield never equals a Shield directly; it gets there
         // only through its parts.
         if (GetType() == second.GetType() && !second.marked) {
-            second.marked = true;
+            second.mark(true);
             return true;
         }
         // Walks into the other side's parts recursively, e.g. a Shield requirement matches either
