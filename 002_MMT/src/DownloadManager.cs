@@ -141,10 +141,10 @@ public class DownloadManager : MonoBehaviour {
 
 	public void fireDoneAllDownloads()
 	{
+		resetDownloadCounters();
 		if (__onDoneAllDownloads != null) {
 			__onDoneAllDownloads();
 		}
-		resetDownloadCounters();
 	}
 
 	public void fireDownloadStart(DownloadTask task)
@@ -647,6 +647,7 @@ public class DownloadTask
 
 					if(downloadConfig.processDownload(download)) {
 						attempts = 0;
+						error = null;
 					}
 					else {
 						--attempts;
@@ -667,8 +668,8 @@ public class DownloadTask
 			}
 		}
 
-		// error keeps the last exception even if a later attempt succeeded, so any failed attempt
-		// ends here.
+		// error is cleared when an attempt succeeds, so only a task whose attempts all failed ends
+		// here.
 		if (error != null)
 		{
 			UnityEngine.Debug.LogError(error);
