@@ -26,13 +26,14 @@ public class DownlodSceduler
 	}
 
 	/// <summary>
-	/// isBind is not cleared here, so bind will not subscribe again and isDownloading stays true
+	/// isBind is cleared here, so bind can subscribe again and isDownloading reflects the manager
 	/// afterwards.
 	/// </summary>
 	private void unbind()
 	{
 		DownloadManager.onDoneAllDownloads -= onDoneAllDownloads;
 		DownloadManager.onDownloadCancel -= onDownloadCancel;
+		isBind = false;
 	}
 
 	void onDownloadCancel (DownloadTask task)
