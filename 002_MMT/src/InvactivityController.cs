@@ -64,6 +64,7 @@ public class InvactivityController : MonoBehaviour
             onTimeLimitReached = null;
         }
         CancelInvoke("MonitorPositionTick");
+        CancelInvoke("TriggerInactive");
         CancelInvoke("Tick");
         SetActive(tweenTarget, false);
     }
