@@ -79,7 +79,7 @@ public class InventoryQuest : MonoBehaviour
 		if(activated && isOpen)
 		{
 			// A missing or completed top quest stays open; only the isOpen flag is cleared.
-			Card top = deck.GetModel().GetTop();
+			Card top = deck == null ? null : deck.GetModel().GetTop();
 			if (top == null || (top as Quest).IsCompleted) {
 				return;
 			}
