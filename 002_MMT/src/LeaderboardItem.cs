@@ -30,10 +30,13 @@ public class LeaderboardItem : MonoBehaviour
 		WWW www = new WWW(url);
 		yield return www;
 
-		if (www.texture != null) {
-			this.avatarTexture.mainTexture = www.texture;
+		Texture2D tex = www.texture;
+		if (string.IsNullOrEmpty(www.error) && tex.LoadImage(www.bytes)) {
+			this.avatarTexture.mainTexture = tex;
             this.avatarTexture.transform.rotation = Quaternion.identity;
-        }
+        } else {
+			Destroy(tex);
+		}
 
 		www.Dispose();
 	}
