@@ -341,7 +341,7 @@ public class Location : MonoBehaviour {
 	public void Select(Character character, bool force = false, bool isRemoteAction = false) {
 		// While the current character is remote-controlled in a remote game, local clicks and
 		// calls do nothing.
-		if (RemoteController.Get != null && GameStateController.Get.remoteGame && GameStateController.Get.currentCharacter != null && GameStateController.Get.currentCharacter.isRemoteMode()) {
+		if (!isRemoteAction && RemoteController.Get != null && GameStateController.Get.remoteGame && GameStateController.Get.currentCharacter != null && GameStateController.Get.currentCharacter.isRemoteMode()) {
 			return;
 		}
 
