@@ -90,7 +90,7 @@ class MoveCommand : ModedCommand
 	/// </summary>
 	public static Command create (Hashtable json, Command success, Command fail)
 	{
-		Hashtable parameters = (Hashtable)json [ "params"];
+		Hashtable parameters = (Hashtable)json [ "params"] ?? new Hashtable();
         int radius = 1;
         bool skipConsumeAction = true;
 		bool freeTravel = false;
