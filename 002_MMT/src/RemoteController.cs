@@ -27,8 +27,15 @@ public class RemoteController : MonoBehaviour {
     }
 
     void LateUpdate() {
-        while (RemoteController.ExecuteOnMainThread.Count > 0) {
-            RemoteController.ExecuteOnMainThread.Dequeue().Invoke();
+        while (true) {
+            System.Action action;
+            lock (RemoteController.ExecuteOnMainThread) {
+                if (RemoteController.ExecuteOnMainThread.Count == 0) {
+                    break;
+                }
+                action = RemoteController.ExecuteOnMainThread.Dequeue();
+            }
+            action.Invoke();
         }
     }
 
@@ -45,13 +52,17 @@ public class RemoteController : MonoBehaviour {
     }
 
     public void Clear() {
-        ExecuteOnMainThread.Clear();   
+        lock (ExecuteOnMainThread) {
+            ExecuteOnMainThread.Clear();
+        }
     }
 
     public void ReceivedMessage(byte[] packet) {
-        ExecuteOnMainThread.Enqueue(delegate {
-            this._ReceivedMessage(packet);
-        });
+        lock (ExecuteOnMainThread) {
+            ExecuteOnMainThread.Enqueue(delegate {
+                this._ReceivedMessage(packet);
+            });
+        }
     }
 
     private void _ReceivedMessage(byte[] packet) {
