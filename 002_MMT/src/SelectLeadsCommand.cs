@@ -166,9 +166,9 @@ internal class SelectLeadsCommand : ModedCommand
 					// take the change.
 					List<leadOperationDelegate> leadOperation = new List<leadOperationDelegate>();
 					leadOperation.Add((int index, int val) => {
-						// The check uses the character's current lead, not the amount already
-						// gathered in lead, so several steps may each pass against the same value.
-						if (characterLead.magicLead + val < 0)
+						// The check uses the character's current lead plus the amount already
+						// gathered in lead, so each step sees the earlier ones.
+						if (characterLead.magicLead + lead.magicLead + val < 0)
 						{
 							leadOperation.RemoveAt(index);
 							return false;
@@ -180,7 +180,7 @@ internal class SelectLeadsCommand : ModedCommand
 						}
 					});
 					leadOperation.Add((int index, int val) => {
-						if (characterLead.combatLead + val < 0)
+						if (characterLead.combatLead + lead.combatLead + val < 0)
 						{
 							leadOperation.RemoveAt(index);
 							return false;
@@ -192,7 +192,7 @@ internal class SelectLeadsCommand : ModedCommand
 						}
 					});
 					leadOperation.Add((int index, int val) => {
-						if (characterLead.diplomacyLead + val < 0)
+						if (characterLead.diplomacyLead + lead.diplomacyLead + val < 0)
 						{
 							leadOperation.RemoveAt(index);
 							return false;
