@@ -41,10 +41,12 @@ public class SetupLogin : MonoBehaviour
 	private void OnDisable()
 	{
 		OnlineGameController.Get.authenticationSucessful -= OnNext;
+		OnlineGameController.Get.authenticationFailed -= OnAuthenticationFailed;
 	}
 	
 	private void OnNext(GameObject go)
 	{
+		OnlineGameController.Get.authenticationFailed -= OnAuthenticationFailed;
 		OnNext();
 	}
 	
