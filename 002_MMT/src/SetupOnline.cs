@@ -209,6 +209,8 @@ public class SetupOnline : MonoBehaviour {
 		this.timeLimitLocked = false;
 		this.confirmButton.isEnabled = false;
 		this.playerSlotDictionary.Clear();
+		this.characterPlayModeDictionary.Clear();
+		this.InitDictionary();
 		this.avaiableCharacterType = Character.Type.ALL;
 		List<UISetupCharacterSlot> list = new List<UISetupCharacterSlot>();
 		list.Add(this.slot1);
