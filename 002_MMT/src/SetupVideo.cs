@@ -240,9 +240,10 @@ public class SetupVideo : MonoBehaviour
     {
         if (onPlayDone != null)
         {
-            onPlayDone();
-            // Cleared after invoking so the callback runs at most once per Play.
+            System.Action done = onPlayDone;
+            // Cleared before invoking so the callback runs at most once per Play.
             onPlayDone = null;
+            done();
         }
     }
 
