@@ -304,8 +304,8 @@ public class UIRollResultPanel : MonoBehaviour
         {
             List<UIRollSuccesSlot> availableSlots = RollDiceController.Get.succesPanel.AvailableSlots();
 
-            // With no free slots left the roll counts as still open.
-            bool isMorePossibilities = availableSlots.Count == 0;
+            // With no free slots left the roll has no more possibilities.
+            bool isMorePossibilities = false;
 
             validateDodgeStatus();
 
@@ -365,8 +365,6 @@ public class UIRollResultPanel : MonoBehaviour
 
     public void AddDiceToReRoll(UIRollResultItem item)
     {
-        DecreaseReRollPosibilities();
-
         DiceController.Mode diceTypeAdded = item.ds.diceType;
 
         notAssignedToReRoll.Remove(item.ds);
@@ -380,6 +378,8 @@ public class UIRollResultPanel : MonoBehaviour
         {
             diceToReRoll |= diceTypeAdded;
         }
+
+        DecreaseReRollPosibilities();
     }
 
     //==============================================================
