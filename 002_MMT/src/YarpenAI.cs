@@ -239,7 +239,7 @@ public class YarpenAI : CharacterAI
             // rush mode: only after a loss, without battle XP, and when moving cannot help.
             if (possibleActions.actionDevelopment && !atCurrentGoalLocation && !rushMode
                 && ((character.lastBattleLost || !InvenotoryCards.hasBattleXP(Card.Type.XPYarpen, character)) && !runAway)
-                || rushMode && character.lastBattleLost && !InvenotoryCards.hasBattleXP(Card.Type.XPYarpen, character) && runAwayMove != false)
+                || possibleActions.actionDevelopment && rushMode && character.lastBattleLost && !InvenotoryCards.hasBattleXP(Card.Type.XPYarpen, character) && runAwayMove != false)
             {
                 return executeAction(HandController.Get.developmentActionSwitch);
             }
