@@ -139,7 +139,7 @@ public class TrissAI : CharacterAI
                 !isRunningAway) {
                     return executeAction(HandController.Get.developmentActionSwitch);
                 }
-            } else if (isRush && character.lastBattleLost && !InvenotoryCards.hasBattleXP(Card.Type.Spell, character) && isRunningAwayChangedByRush) {
+            } else if (possibleActions.actionDevelopment && isRush && character.lastBattleLost && !InvenotoryCards.hasBattleXP(Card.Type.Spell, character) && isRunningAwayChangedByRush) {
                 return executeAction(HandController.Get.developmentActionSwitch);
             }
             if (possibleActions.actionSpecial && !isCurrentGoalReached && shouldPrepare(3)) {
