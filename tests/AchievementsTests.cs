@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// Achievements, statistics and the leaderboard (J9, J10, J34) as a played game earns them. The online service's
+// Achievements, statistics and the leaderboard as a played game earns them. The online service's
 // stand-in keeps each user's stats and each leaderboard in a file of its folder (lines "tag \t id \t key \t value").
 public class AchievementsTests
 {

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text;
 using Xunit;
 
-// Issue 10: an offline game is saved at each turn's start, offered on the next start and resumed as it was.
+// An offline game is saved at each turn's start, offered on the next start and resumed as it was.
 public class AutoSaveTests
 {
 	[Fact]

@@ -12,7 +12,7 @@ public class FightTests
 
 	static string[] Looks(string o) => o.Split("--- look ---");
 
-	// J16: the ghoul needs two swords; both dragged into the attack row win it: 1 VP, 1 gold and a gold per sword above.
+	// The ghoul needs two swords; both dragged into the attack row win it: 1 VP, 1 gold and a gold per sword above.
 	[Fact]
 	public void FightIsWonByPlacingSwords()
 	{
@@ -24,12 +24,12 @@ public class FightTests
 		Assert.Contains("Row1/header1/description: Success", l[2]);
 		Assert.Contains("Hand/victoryPointsLabel: 1", l[3]);
 		Assert.Contains("Hand/goldLabel: 4", l[3]);
-		// J20: the slain monster completes the quest's side quest when its row is clicked: a good fortune card and 2 VP.
+		// The slain monster completes the quest's side quest when its row is clicked: a good fortune card and 2 VP.
 		Assert.Contains("SideQuest1/Name: [Done] Slay a small monster", l[4]);
 		Assert.Contains("Hand/victoryPointsLabel: 3", l[4]);
 	}
 
-	// J16 and J19: a troll (a die blocked first) beats a roll of two swords: two wounds go on the chosen actions; resting removes both.
+	// A troll (a die blocked first) beats a roll of two swords: two wounds go on the chosen actions; resting removes both.
 	[Fact]
 	public void LostFightWoundsActionsAndRestHealsThem()
 	{
@@ -58,7 +58,7 @@ public class FightTests
 		Assert.DoesNotContain("Wound", l);
 	}
 
-	// J22: Dandelion's Gambler rerolls the roll's empty die (a universal one): the roll comes back without it.
+	// Dandelion's Gambler rerolls the roll's empty die (a universal one): the roll comes back without it.
 	[Fact]
 	public void GamblerRerollsTheEmptyDie()
 	{
@@ -70,7 +70,7 @@ public class FightTests
 		Assert.DoesNotContain("Grid/Empty/", l[2]);
 	}
 
-	// J22: Thunderbolt, drunk before the throw, adds its two swords to the troll roll (two rolled): three win the attack, so no wounds.
+	// Thunderbolt, drunk before the throw, adds its two swords to the troll roll (two rolled): three win the attack, so no wounds.
 	[Fact]
 	public void PotionAddsItsSidesToTheRoll()
 	{

@@ -1,6 +1,6 @@
 using Xunit;
 
-// Geralt by hand against three computer heroes, quest goal 3, for three turns (J13, J15-J18, J20).
+// Geralt by hand against three computer heroes, quest goal 3, for three turns.
 public class GameTests
 {
 	const string Start = "click Skip|click Offline|click Geralt/Human|click Triss/AI|click Yarpen/AI|click Dandelion/AI|click Goal3|click Start|wait 2|";

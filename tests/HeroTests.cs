@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-// A human hero's turn flow, development and special action, as a person clicks them (J13, J17, J18).
+// A human hero's turn flow, development and special action, as a person clicks them.
 public class HeroTests
 {
 	const string Develop = "click Development\nwait 2\nclick cardButton\nwait 3\nclick Items/{0}\nwait 3\n";
@@ -21,7 +21,7 @@ public class HeroTests
 		catch (System.TimeoutException e) { return e.Message; }
 	}
 
-	// J13: Triss moves and develops; Dandelion performs, moves and faces a foul fate; then Triss plays turn 2, with two actions.
+	// Triss moves and develops; Dandelion performs, moves and faces a foul fate; then Triss plays turn 2, with two actions.
 	[Fact]
 	public void TwoActionsThenTheNextHumanHeroPlaysAndTheTurnCounts()
 	{
@@ -34,7 +34,7 @@ public class HeroTests
 		Assert.Contains("labelNormal: Actions left this turn: 2", o);
 	}
 
-	// J13: in an AI turn the speed button shows the speed; its panel sets another.
+	// In an AI turn the speed button shows the speed; its panel sets another.
 	[Fact]
 	public void AiSpeedIsChosenInAnAiTurn()
 	{
@@ -42,7 +42,7 @@ public class HeroTests
 		Assert.Contains("HUD/Panel/AISpeed/Label: 5x", Last(o));
 	}
 
-	// J18: each special, labelled on the hand: a potion or spell gains a charge, Yarpen's team is used (Trader: gold for leads), Dandelion gains 2 gold.
+	// Each special, labelled on the hand: a potion or spell gains a charge, Yarpen's team is used (Trader: gold for leads), Dandelion gains 2 gold.
 	[Fact]
 	public void EachHeroesSpecialActionDoesItsWork()
 	{
@@ -63,7 +63,7 @@ public class HeroTests
 		}
 	}
 
-	// J13, J20: after Triss's turn the carousel shows Yarpen's turn, the others in turn order (Dandelion, then Triss with
+	// After Triss's turn the carousel shows Yarpen's turn, the others in turn order (Dandelion, then Triss with
 	// her support quest) and none for Geralt (off); hovering Triss's element shows her standing.
 	[Fact]
 	public void CarouselFollowsTheTurn()

@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// J2: the loading screen's genuine check refuses on the engine stand-in, and the program quits.
+// The loading screen's genuine check refuses on the engine stand-in, and the program quits.
 public class LoaderTests
 {
 	[Fact]

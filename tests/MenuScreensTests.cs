@@ -1,7 +1,7 @@
 using System.Text.RegularExpressions;
 using Xunit;
 
-// The menu's screens (J3-J8, J11), each opened from the start and used through the program as it runs.
+// The menu's screens, each opened from the start and used through the program as it runs.
 public class MenuScreensTests
 {
 	const string Menu = "click Skip\nwait 1\n";

@@ -240,7 +240,7 @@ public class OnlineTurnTests
 		return (a, b);
 	}
 
-	// J32: the quest, the move with its lead, the investigation and the card picked are replayed on the other.
+	// The quest, the move with its lead, the investigation and the card picked are replayed on the other.
 	[Fact]
 	public void TheTurnIsReplayedOnTheOther()
 	{

@@ -23,7 +23,7 @@ public class PlayTests
 	// Geralt completes his quest at Vizima, which ends the game (the end panel looked at when asked); then back to the menu and quit.
 	internal static string Finish(bool show, bool look = true) => Cards(show, "TrailCombat", "TCC_1", "TCC_2") + "click Inventory/Quest\nwait 1\nclick Items/QCC_1\nwait 12\n" + (look ? "look\n" : "") + "click GameEndMenu\nclick Quit\n";
 
-	// J20: Geralt takes a quest, gains its evidence and completes it for its victory points.
+	// Geralt takes a quest, gains its evidence and completes it for its victory points.
 	[Fact]
 	public void QuestIsChosenAndCompletedForVictoryPoints()
 	{
@@ -35,7 +35,7 @@ public class PlayTests
 		Assert.Contains("Geralt/completedQuestsLabels: Quests completed: 1", o);
 	}
 
-	// J22: every card of every deck parses, and every step its tasks name (nested and fail steps too) is a command the factory builds.
+	// Every card of every deck parses, and every step its tasks name (nested and fail steps too) is a command the factory builds.
 	[Fact]
 	public void EveryCardOfEveryDeckParsesAndNamesKnownSteps()
 	{
@@ -71,7 +71,7 @@ public class PlayTests
 		else if (json is ArrayList l) foreach (var v in l) Steps(v, steps);
 	}
 
-	// J25: the feed lists the hero's moves, hovering an entry shows its card, and a filter keeps another hero's only.
+	// The feed lists the hero's moves, hovering an entry shows its card, and a filter keeps another hero's only.
 	[Fact]
 	public void ActivityFeedShowsCardsAndFiltersByHero()
 	{
@@ -82,7 +82,7 @@ public class PlayTests
 		Assert.DoesNotContain("ActivityItem", look);
 	}
 
-	// J27: the debug panel lists the decks and a deck's cards, and draws the chosen card.
+	// The debug panel lists the decks and a deck's cards, and draws the chosen card.
 	[Fact]
 	public void DebugPanelDrawsTheChosenCard()
 	{
@@ -93,7 +93,7 @@ public class PlayTests
 		Assert.Contains("CardView/Scroll/Items/GFC_1/Title: Purse", looks[3]);
 	}
 
-	// J14: fast travel pays its path's gold (Carreras, 1); a place the hero can't pay for (Ebbing, 2) is refused. The hero ends away from the quest: the run is stopped.
+	// Fast travel pays its path's gold (Carreras, 1); a place the hero can't pay for (Ebbing, 2) is refused. The hero ends away from the quest: the run is stopped.
 	[Fact]
 	public void FastTravelPaysGoldAndRefusesWhatTheHeroCantPay()
 	{
@@ -105,7 +105,7 @@ public class PlayTests
 		Assert.Contains("Content: Fast travel draws a foul fate card.", o);
 	}
 
-	// J15, J21: a trap puts foul fate on the investigation, the hero draws again, and a blessing takes the foul fate off the action.
+	// A trap puts foul fate on the investigation, the hero draws again, and a blessing takes the foul fate off the action.
 	[Fact]
 	public void TrapAsksToDrawAgainAndFoulFateLeavesTheAction()
 	{
@@ -118,7 +118,7 @@ public class PlayTests
 		Assert.DoesNotContain("badFate", looks[2]);
 	}
 
-	// J21: an action under foul fate (Curse) is still used: Development develops, draws a foul fate card and loses its marker.
+	// An action under foul fate (Curse) is still used: Development develops, draws a foul fate card and loses its marker.
 	[Fact]
 	public void ActionUnderFoulFateIsUsedAndDrawsAFoulFateCard()
 	{
@@ -130,7 +130,7 @@ public class PlayTests
 		Assert.DoesNotContain("badFate", look);
 	}
 
-	// J20: with 3 gold the side quest's row is used: the gold is paid and its victory points gained.
+	// With 3 gold the side quest's row is used: the gold is paid and its victory points gained.
 	[Fact]
 	public void SideQuestIsCompletedFromItsRow()
 	{
@@ -140,7 +140,7 @@ public class PlayTests
 		Assert.Contains("Hand/goldLabel: 0", o);
 	}
 
-	// J21: foul fate placed on the hero's region is moved to a neighbour, and the war track places an enemy.
+	// Foul fate placed on the hero's region is moved to a neighbour, and the war track places an enemy.
 	[Fact]
 	public void FoulFateMovesAndTheWarTrackPlacesAnEnemy()
 	{
@@ -150,7 +150,7 @@ public class PlayTests
 			Assert.Contains("Label: " + s, o);
 	}
 
-	// J20: Triss, human, teleports to Vizima on her 2nd turn, acts there and completes Geralt's support quest: 2 VP to her, 1 to him.
+	// Triss, human, teleports to Vizima on her 2nd turn, acts there and completes Geralt's support quest: 2 VP to her, 1 to him.
 	[Fact]
 	public void SupportQuestIsCompletedByTheOtherHeroAtItsLocation()
 	{
