@@ -36,7 +36,7 @@ public class BoardOverlay : MonoBehaviour
 	{
 		// Divisor for the capture size: low-res halves both dimensions, so 1920x1080 becomes
 		// 960x540.
-		int num = ((!lowRes) ? 1 : 2);
+		int divisor = ((!lowRes) ? 1 : 2);
 		// Only while recreating is the old texture released, so a size change or a lost context
 		// yields a fresh texture at the current screen size.
 		if (recreating && rt != null)
@@ -47,7 +47,7 @@ public class BoardOverlay : MonoBehaviour
 		}
 		if (rt == null)
 		{
-			rt = new RenderTexture(Screen.width / num, Screen.height / num, 32, RenderTextureFormat.ARGB32);
+			rt = new RenderTexture(Screen.width / divisor, Screen.height / divisor, 32, RenderTextureFormat.ARGB32);
 		}
 		// A texture object can survive while its contents are lost, so it is created again
 		// whenever it is not.
@@ -236,33 +236,33 @@ public class BoardOverlay : MonoBehaviour
 	{
 		// The blur works at quarter size: a 960x540 capture is blurred at 240x135 and then
 		// stretched back up.
-		int num = source.width / 4;
-		int num2 = source.height / 4;
-		RenderTexture temporary = RenderTexture.GetTemporary(num, num2);
-		DownSample4x(source, temporary);
+		int width = source.width / 4;
+		int height = source.height / 4;
+		RenderTexture blurred = RenderTexture.GetTemporary(width, height);
+		DownSample4x(source, blurred);
 		for (int i = 0; i < iterations; i++)
 		{
-			RenderTexture temporary2 = RenderTexture.GetTemporary(num, num2, 0);
-			FourTapCone(temporary, temporary2, i);
-			RenderTexture.ReleaseTemporary(temporary);
-			temporary = temporary2;
+			RenderTexture next = RenderTexture.GetTemporary(width, height, 0);
+			FourTapCone(blurred, next, i);
+			RenderTexture.ReleaseTemporary(blurred);
+			blurred = next;
 		}
 		destination.DiscardContents();
-		Graphics.Blit(temporary, destination);
-		RenderTexture.ReleaseTemporary(temporary);
+		Graphics.Blit(blurred, destination);
+		RenderTexture.ReleaseTemporary(blurred);
 	}
 
 	private void FourTapCone(RenderTexture source, RenderTexture dest, int iteration)
 	{
 		// Tap offset grows each pass: with spread 0.6 the passes use 0.5, 1.1 and 1.7.
-		float num = 0.5f + (float)iteration * blurSpread;
-		Graphics.BlitMultiTap(source, dest, blurMaterial, new Vector2(0f - num, 0f - num), new Vector2(0f - num, num), new Vector2(num, num), new Vector2(num, 0f - num));
+		float offset = 0.5f + iteration * blurSpread;
+		Graphics.BlitMultiTap(source, dest, blurMaterial, new Vector2(0f - offset, 0f - offset), new Vector2(0f - offset, offset), new Vector2(offset, offset), new Vector2(offset, 0f - offset));
 	}
 
 	private void DownSample4x(RenderTexture source, RenderTexture dest)
 	{
-		float num = 1f;
-		Graphics.BlitMultiTap(source, dest, blurMaterial, new Vector2(0f - num, 0f - num), new Vector2(0f - num, num), new Vector2(num, num), new Vector2(num, 0f - num));
+		float offset = 1f;
+		Graphics.BlitMultiTap(source, dest, blurMaterial, new Vector2(0f - offset, 0f - offset), new Vector2(0f - offset, offset), new Vector2(offset, offset), new Vector2(offset, 0f - offset));
 	}
 
 	/// <summary>

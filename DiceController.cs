@@ -151,15 +151,15 @@ public class DiceController : MonoBehaviour
 
 	private void SetInputRecognisers()
 	{
-		bool flag = isActive && !isAuto;
+		bool isInputEnabled = isActive && !isAuto;
 		// A tap within 0.1 s of enabling input is swallowed once, so the gesture that opened the
 		// roll does not also throw.
-		tapLock = flag;
+		tapLock = isInputEnabled;
 		if( tapLock )
 			Invoke("UnlockTap",0.1f);
-		GetComponent<FastSwipeRecognizer>().enabled = flag;
-		GetComponent<ShakeRecognizer>().enabled = flag;
-		GetComponent<TapRecognizer>().enabled = flag;
+		GetComponent<FastSwipeRecognizer>().enabled = isInputEnabled;
+		GetComponent<ShakeRecognizer>().enabled = isInputEnabled;
+		GetComponent<TapRecognizer>().enabled = isInputEnabled;
 	}
 
 	private void UnlockTap()

@@ -91,23 +91,23 @@ public class HudMessage : MonoBehaviour
 
     private void SetMessage(string msgText, string buttonLabel = null, bool isAction = false, bool isSelector = false, bool isImportant = false, params object[] args)
     {
-        bool flag = !string.IsNullOrEmpty(buttonLabel);
+        bool hasButton = !string.IsNullOrEmpty(buttonLabel);
         // msgText is a localization key; the localized text is then used as a format string, so
         // its {n} slots must match msgArgs.
         string text = string.Format(DynamicLocalization.instance.Get(msgText), args);
-        SetLabel(labelAction, text, isAction && !flag && !isSelector);
-        SetLabel(labelActionAndButton, text, isAction && flag && !isSelector);
+        SetLabel(labelAction, text, isAction && !hasButton && !isSelector);
+        SetLabel(labelActionAndButton, text, isAction && hasButton && !isSelector);
         SetLabel(labelSelector, text, isSelector);
-        SetLabel(labelButton, text, !isAction && flag && !isSelector);
-        SetLabel(labelNormal, text, !isAction && !flag && !isSelector);
+        SetLabel(labelButton, text, !isAction && hasButton && !isSelector);
+        SetLabel(labelNormal, text, !isAction && !hasButton && !isSelector);
         // Any action, button or selector message forces the important background; isImportant only
         // matters for plain messages.
-        SetBackground((isAction || flag || isSelector) ? true : isImportant);
-        if (flag)
+        SetBackground((isAction || hasButton || isSelector) ? true : isImportant);
+        if (hasButton)
         {
             buttonLabel = DynamicLocalization.instance.Get(buttonLabel);
         }
-        SetButton(buttonLabel, flag);
+        SetButton(buttonLabel, hasButton);
     }
 
     public void Show()
@@ -188,17 +188,16 @@ public class HudMessage : MonoBehaviour
         /// </summary>
         public int GetHash()
         {
-            int num = (msgText == null) ? 0 : msgText.GetHashCode();
-            num = num * 17 ^ ((buttonLabel == null) ? 0 : buttonLabel.GetHashCode());
-            num = num * 17 ^ ((!isAction) ? 0 : 1);
-            num = num * 17 ^ ((!isImportant) ? 0 : 1);
-            num = num * 17 ^ ((!isSelector) ? 0 : 1);
-            object[] array = msgArgs;
-            foreach (object obj in array)
+            int hash = (msgText == null) ? 0 : msgText.GetHashCode();
+            hash = hash * 17 ^ ((buttonLabel == null) ? 0 : buttonLabel.GetHashCode());
+            hash = hash * 17 ^ ((!isAction) ? 0 : 1);
+            hash = hash * 17 ^ ((!isImportant) ? 0 : 1);
+            hash = hash * 17 ^ ((!isSelector) ? 0 : 1);
+            foreach (object arg in msgArgs)
             {
-                num = num * 17 ^ obj.GetHashCode();
+                hash = hash * 17 ^ arg.GetHashCode();
             }
-            return num;
+            return hash;
         }
     }
 }

@@ -37,11 +37,11 @@ public class InvactivityController : MonoBehaviour
 
     private void Tick()
     {
-        float num = Time.time;
+        float now = Time.time;
         // Subtracts the real elapsed time rather than a fixed second, and clamps at 0 so the zero
         // check below is reached exactly.
-        currentTime = Mathf.Max(0f, currentTime - (num - timeStart));
-        timeStart = num;
+        currentTime = Mathf.Max(0f, currentTime - (now - timeStart));
+        timeStart = now;
         if (currentTime == 0f)
         {
             TriggerTimeLimit();

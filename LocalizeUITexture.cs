@@ -46,9 +46,9 @@ public class LocalizeUITexture : MonoBehaviour
     {
         DynamicLocalization instance = DynamicLocalization.instance;
         mLanguage = instance.currentLanguage;
-        bool flag = mLanguage == "Polish";
+        bool isPolish = mLanguage == "Polish";
         // Only "Polish" selects PL; any other language shows EN.
-        image.mainTexture = ((!flag) ? EN : PL);
+        image.mainTexture = ((!isPolish) ? EN : PL);
         image.MakePixelPerfect();
     }
 }

@@ -44,9 +44,9 @@ public class NotificationActionPanel : MonoBehaviour
 		NGUITools.SetActive(drawPanel.gameObject, false);
 		// The separator line and the anchor container both depend on whether the message has body
 		// text.
-		bool flag = !string.IsNullOrEmpty(message.content);
-		NGUITools.SetActive(line, flag);
-		actionAnchor.container = ((!flag) ? noContentAnchorWidgetContainer : contentAnchorWidgetContainer).gameObject;
+		bool hasContent = !string.IsNullOrEmpty(message.content);
+		NGUITools.SetActive(line, hasContent);
+		actionAnchor.container = ((!hasContent) ? noContentAnchorWidgetContainer : contentAnchorWidgetContainer).gameObject;
 		message.RenderAction();
 	}
 }

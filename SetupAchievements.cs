@@ -45,8 +45,8 @@ public class SetupAchievements : MonoBehaviour
 				// A two-digit index keeps the names in sort order, for example Item-03 before
 				// Item-10.
 				item.name = string.Format("Item-{0:00}", i);
-				var component = item.GetComponent<AchievementItem>();
-				component.Init(achievements[i]);
+				var achievementItem = item.GetComponent<AchievementItem>();
+				achievementItem.Init(achievements[i]);
 			}
 
 			initDone = true;

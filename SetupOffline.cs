@@ -131,9 +131,9 @@ public class SetupOffline : MonoBehaviour {
 	{
 		// Start is allowed only if some hero is Local, or AI when debug is on; all Disabled, or
 		// all AI outside debug, keeps the button off.
-		bool flag = !this.characterPlayModeDictionary.All((KeyValuePair<Character.Type, Character.PlayerMode> arg) => arg.Value == Character.PlayerMode.Disabled || (!UtilsSingleton.Get.debug && arg.Value == Character.PlayerMode.AI));
-		this.startButton.isEnabled = flag;
-		return flag;
+		bool canStart = !this.characterPlayModeDictionary.All((KeyValuePair<Character.Type, Character.PlayerMode> arg) => arg.Value == Character.PlayerMode.Disabled || (!UtilsSingleton.Get.debug && arg.Value == Character.PlayerMode.AI));
+		this.startButton.isEnabled = canStart;
+		return canStart;
 	}
 
 	

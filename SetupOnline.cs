@@ -132,8 +132,8 @@ public class SetupOnline : MonoBehaviour {
 			return;
 		}
 		OnlinePlayer onlinePlayer = OnlineGameController.Get.players[this.setupPlayerIndex];
-		bool flag = onlinePlayer.playerId == this.myPlayerId;
-		if (flag)
+		bool isLocalPlayer = onlinePlayer.playerId == this.myPlayerId;
+		if (isLocalPlayer)
 		{
 			// A fifth player in the turn order gets the remaining hero assigned rather than
 			// choosing.
@@ -226,28 +226,28 @@ public class SetupOnline : MonoBehaviour {
 		NGUITools.SetActive(this.timeLimitResult.gameObject, false);
 		NGUITools.SetActive(this.confirmPanel.gameObject, false);
 		
-		int num = OnlineGameController.Get.players.Count;
-		int num2 = 0;
-		for (; num2 < num; num2++)
+		int playerCount = OnlineGameController.Get.players.Count;
+		int playerIndex = 0;
+		for (; playerIndex < playerCount; playerIndex++)
 		{
-			if (num2 < count)
+			if (playerIndex < count)
 			{
-				OnlinePlayer onlinePlayer = OnlineGameController.Get.players[num2];
-				UISetupCharacterSlot component = list[num2];
-				bool flag = onlinePlayer.playerId == this.myPlayerId;
+				OnlinePlayer onlinePlayer = OnlineGameController.Get.players[playerIndex];
+				UISetupCharacterSlot slot = list[playerIndex];
+				bool isLocalPlayer = onlinePlayer.playerId == this.myPlayerId;
 				if (!this.playerSlotDictionary.ContainsKey(onlinePlayer.playerId))
 				{
-					this.playerSlotDictionary.Add(onlinePlayer.playerId, component);
+					this.playerSlotDictionary.Add(onlinePlayer.playerId, slot);
 				}
 				else
 				{
 					Debug.LogWarning("playerSlotDictionary already contains key: [" + onlinePlayer.playerId + "]");
 				}
-				component.Init(onlinePlayer.displayName, flag);
-				NGUITools.SetActive(component.gameObject, true);
-				if (num2 == 0)
+				slot.Init(onlinePlayer.displayName, isLocalPlayer);
+				NGUITools.SetActive(slot.gameObject, true);
+				if (playerIndex == 0)
 				{
-					if (flag)
+					if (isLocalPlayer)
 					{
 						this.SetChooseCharacter(onlinePlayer.playerId, true);
 					}
@@ -260,12 +260,12 @@ public class SetupOnline : MonoBehaviour {
 				{
 					// Only the local player's waiting slot collapses the confirm panel; other
 					// players' slots leave it alone.
-					this.SetWaiting(onlinePlayer.playerId, flag);
+					this.SetWaiting(onlinePlayer.playerId, isLocalPlayer);
 				}
 			}
 		}
 		this.setupPlayerIndex = 0;
-		for (int j = num2; j < count; j++)
+		for (int j = playerIndex; j < count; j++)
 		{
 			NGUITools.SetActive(list[j].gameObject, false);
 		}

@@ -38,9 +38,9 @@ public class UIDynamicLocalize : MonoBehaviour
     public void Localize()
     {
         DynamicLocalization instance = DynamicLocalization.instance;
-        UIWidget component = GetComponent<UIWidget>();
-        UILabel uILabel = component as UILabel;
-        UISprite uISprite = component as UISprite;
+        UIWidget widget = GetComponent<UIWidget>();
+        UILabel uILabel = widget as UILabel;
+        UISprite uISprite = widget as UISprite;
         // With no key set, the label's first text becomes the key; mLanguage being empty limits
         // this to the first Localize.
         if (string.IsNullOrEmpty(mLanguage) && string.IsNullOrEmpty(key) && uILabel != null)
@@ -48,7 +48,7 @@ public class UIDynamicLocalize : MonoBehaviour
             key = uILabel.text;
         }
         // Without a key, the widget's object name is used as the key.
-        string text = (!string.IsNullOrEmpty(key)) ? instance.Get(key) : instance.Get(component.name);
+        string text = (!string.IsNullOrEmpty(key)) ? instance.Get(key) : instance.Get(widget.name);
         if (uILabel != null)
         {
             UIInput uIInput = NGUITools.FindInParents<UIInput>(uILabel.gameObject);

@@ -8,17 +8,17 @@ public class VideoTutorialItem : MonoBehaviour
 
 	public void Init(string tutorialId)
 	{
-		UIDynamicLocalize component = titleLabel.GetComponent<UIDynamicLocalize>();
-		if (component != null)
+		UIDynamicLocalize localize = titleLabel.GetComponent<UIDynamicLocalize>();
+		if (localize != null)
 		{
 			// The localization key is built as "Tutorial" + id + "Title", so id "3" gives
 			// "Tutorial3Title"; labels without UIDynamicLocalize are left unchanged.
-			component.key = "Tutorial" + tutorialId + "Title";
+			localize.key = "Tutorial" + tutorialId + "Title";
 		}
-		component = descriptionLabel.GetComponent<UIDynamicLocalize>();
-		if (component != null)
+		localize = descriptionLabel.GetComponent<UIDynamicLocalize>();
+		if (localize != null)
 		{
-			component.key = "Tutorial" + tutorialId + "Description";
+			localize.key = "Tutorial" + tutorialId + "Description";
 		}
 	}
 }
