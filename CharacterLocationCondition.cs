@@ -63,11 +63,11 @@ class CharacterLocationCondition : CurrentCharacterCondition
         {
             if (matchByRegion)
             {
-                return LocationName;
+                return RegionName;
             }
             else
             {
-                return RegionName;
+                return LocationName;
             }
         }
     }
