@@ -135,6 +135,7 @@ public class SelectInventoryCardCommand : ModedCommand {
             return selectLogic(command, selectedCards, deck);
         }
 
+        SelectInventoryCardCallbackCommand.discardAmount = 0;
         // With no matching cards, the static short amount records the unmet charge removal for
         // later readers. For CHARGE_REMOVE_TWO it is 2; for any non-removing mode it is 0.
         if (isMode(Mode.CHARGE_REMOVE)) {
