@@ -1402,8 +1402,8 @@ public class HandController : MonoBehaviour
     }
 
     /// <summary>
-    /// Clears every placing field before notifying, so an onPlacingActionFinished handler can start
-    /// a new placement without it being overwritten.
+    /// Clears every placing field and restores the state before notifying, so an
+    /// onPlacingActionFinished handler can start a new placement without it being overwritten.
     /// </summary>
     private void CompletePlacingAction()
     {
@@ -1415,16 +1415,16 @@ public class HandController : MonoBehaviour
         HUDController.Get.notificationSystem.ManualColapse();
         HUDController.Get.renderEmpty();
 
-        if (onPlacingActionFinished != null)
-        {
-            onPlacingActionFinished();
-        }
-
         // Returns to the state from before the placement (IDLE or ACTION), then greys out all
         // actions until the next refresh.
         restoreLastState();
 
         disableAllActions();
+
+        if (onPlacingActionFinished != null)
+        {
+            onPlacingActionFinished();
+        }
     }
 
     public UIAction currentAction
@@ -1612,8 +1612,8 @@ public class HandController : MonoBehaviour
 
     private void OnHealAction()
     {
-        // RestCommand receives the heal slot by ref, so it works on the character's stored field
-        // rather than a copy.
+        // RestCommand keeps a copy of the heal slot; its ActionSubmitCommand marks the character's
+        // stored slot used.
         OnAction(healActionSwitch, new RestCommand(ref currentCharacterActions.actionHeal, getBadFateCommand(healActionSwitch, currentCharacterActions.actionHeal)), ref currentCharacterActions.actionHeal);
     }
 
